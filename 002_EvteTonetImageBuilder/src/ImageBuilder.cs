@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Vmomi;
 using VirtualInfrastructure;
+using ImagefactoryApi = EvteTo.net.ImageBuilder.Rbd;
 
 namespace EvteTo.net.ImageBuilder
 {
@@ -331,8 +332,6 @@ namespace EvteTo.net.ImageBuilder
                 // or bundle still being generated does not match what this path does.
                 if (ValidateRes.GetLength(0) > 0)
                 {
-                    taskInfo.Task.SetState(TaskInfo.State.error, null, null);
-                    taskInfo = null;
                     throw new EvteTo.net.ImageBuilder.Types.EsxImageProfileValidationError("The image profile fails validation.  The ISO / Offline Bundle will still be generated but may contain errors and may not boot or be functional.  Errors:", ValidateRes);
                 }
 

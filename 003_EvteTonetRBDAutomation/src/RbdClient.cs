@@ -13,6 +13,8 @@ namespace EvteTo.net.RBDAutomation
     using EvteTo.net.RBDAutomation.Utility;
     using EvteTo.VIClient.Plugins2;
     using System.IO;
+    using EvteTo.net.RBDAutomation.Exceptions;
+    using RbdApi = EvteTo.net.ImageBuilder.Rbd;
 
 
     public class RbdClient
@@ -1108,7 +1110,7 @@ namespace EvteTo.net.RBDAutomation
             return ws.HostAttributeList(rm.RuleManagerRef, RbdHelper.ConvertToRbdMoRef(client, (ManagedEntity)_host));
         }
        
-        public EvteTo.net.RBDAutomation.RbdApi.ManagedObjectReference SwitchActiveDeployRuleSet(RbdClient client, DeployRuleSet _ruleSet)
+        public EvteTo.net.ImageBuilder.Rbd.ManagedObjectReference SwitchActiveDeployRuleSet(RbdClient client, DeployRuleSet _ruleSet)
         {
             RbdApi.RbdService ws = client.RbdConnectivityService.WebService;
             RuleManager rm = client.RuleManager;
@@ -1462,15 +1464,17 @@ namespace EvteTo.net.RBDAutomation
         public string GetDeployOption(string _key)
         {
             string _value = string.Empty;
+            if (!GetDeployOptions().TryGetValue(_key, out _value)) _value = string.Empty;
             return _value;
         }
         public Dictionary<string, string> GetDeployOptions()
         {
-            Dictionary<string, string> _ret = new Dictionary<string, string>();
+            Dictionary<string, string> _ret = configurationManager.getInfo();
             return _ret;
         }
         public void SetDeployOption(string _key, string _value)
         {
+            RbdConnectivityService.WebService.UpdateOption(configurationManager.ConfigurationManagerRef, new RbdApi.ConfigurationOption { key = _key, value = _value });
         }
     }
 }

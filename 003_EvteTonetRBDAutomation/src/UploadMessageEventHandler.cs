@@ -1,0 +1,4 @@
+namespace EvteTo.net.RBDAutomation
+{
+   public delegate void UploadMessageEventHandler(string message);
+}
