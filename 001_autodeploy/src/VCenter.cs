@@ -14,15 +14,11 @@ using Vmomi.VpxnManagement;
 using Vmomi.Option;
 using Vmomi.Options;
 using System.Net;
-using EvteTo.DeployAutomation.SoapService50;
-using EvteTo.DeployAutomation.SoapService50.EvteTo.DeployAutomation.SoapService50.Types;
 using Vmomi.Host;
 using Vmomi.Profile;
 using EvteTo.net.RBDAutomation.Utility;
 using VmomiSupport;
-using SoftwareDepot = Vmomi.Host.SoftwareDepot;
 using Fault = Vmomi.Core.Fault;
-using autodeploy.cltmenu;
 
 namespace autodeploy
 {

@@ -3,10 +3,8 @@ using System.Collections.Generic;
 
 using System.Drawing;
 using System.Windows.Forms;
-using RbdApi;
 using EvteTo.net.RBDAutomation.Types;
 
-using VpxClientCommon.Log4Net;
 using VpxClientCommon.WizardFramework;
 
 namespace autodeploy.Wizard.AddProfileTemplate

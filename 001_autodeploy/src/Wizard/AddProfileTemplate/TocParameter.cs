@@ -1,7 +1,6 @@
 using System.Drawing;
 using System.Windows.Forms;
 
-using VpxClientCommon.Log4Net;
 using VpxClientCommon.WizardFramework;
 
 using EvteTo.net.RBDAutomation.Types;

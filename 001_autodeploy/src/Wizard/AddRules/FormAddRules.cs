@@ -5,11 +5,11 @@ using System.Drawing;
 using System.Text;
 using System.Windows.Forms;
 
-using VpxClientCommon.Log4Net;
 using VpxClientCommon.WizardFramework;
 
 using EvteTo.net.RBDAutomation.Types;
-using RbdApi;
+using EvteTo.net.ImageBuilder.Rbd;
+using EvteTo.net.RBDAutomation.Exceptions;
 using EvteTo.net.ImageBuilder.Types;
 
 namespace autodeploy.Wizard.AddRules

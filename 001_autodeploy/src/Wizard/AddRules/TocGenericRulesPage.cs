@@ -3,13 +3,9 @@ using System.Windows.Forms;
 using VpxClientCommon.WizardFramework;
 using EvteTo.net.ImageBuilder;
 using EvteTo.net.ImageBuilder.Types;
-using EvteTo.net.ImageBuilder.Common;
 using EvteTo.net.RBDAutomation;
-using VpxClientCommon.Log;
-using autodeploy.Soap;
-using VpxClientCommon.WizardFramework.Common;
-using VpxClientCommon.Utils.Attributes;
 using EvteTo.net.RBDAutomation.Types;
+using RbdApi = EvteTo.net.ImageBuilder.Rbd;
 
 namespace autodeploy.Wizard.AddRules
 {

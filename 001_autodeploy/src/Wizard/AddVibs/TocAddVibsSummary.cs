@@ -3,9 +3,7 @@ using System.Windows.Forms;
 using VpxClientCommon.WizardFramework;
 using EvteTo.net.ImageBuilder;
 using EvteTo.net.ImageBuilder.Types;
-using EvteTo.net.ImageBuilder.Common;
 using System.Security.Cryptography;
-using VpxClientCommon.Log;
 
 namespace autodeploy.Wizard.AddVibs
 {
