@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Threading;
 using EvteTo.net.RBDAutomation;
 using EvteTo.net.RBDAutomation.Types;
 using EvteTo.VIClient.Plugins2;
@@ -19,6 +21,63 @@ namespace Tests
       static Support()
       {
          VpxClientCommon.Util.Dialogs.Silent = true;
+      }
+
+      public static void WaitFor(Func<bool> condition, int seconds = 20)
+      {
+         for (int i = 0; i < seconds * 20 && !condition(); i++)
+         {
+            System.Windows.Forms.Application.DoEvents();
+            Thread.Sleep(50);
+         }
+         Xunit.Assert.True(condition());
+      }
+
+      /// <summary>
+      /// Shows a form modally and runs the steps once it is up (as a user would click through it).
+      /// </summary>
+      public static Func<System.Windows.Forms.Form, System.Windows.Forms.DialogResult> Drive<T>(Action<T> steps) where T : System.Windows.Forms.Form
+      {
+         return form =>
+         {
+            Exception error = null;
+            form.Shown += delegate
+            {
+               try { steps((T)form); }
+               catch (Exception e) { error = e; }
+               if (form.Visible) form.Close();
+            };
+            System.Windows.Forms.DialogResult result = form.ShowDialog();
+            if (error != null) throw new Exception("driving " + form.Name, error);
+            return result;
+         };
+      }
+
+      public static T Find<T>(System.Windows.Forms.Control control) where T : System.Windows.Forms.Control
+      {
+         if (control is T) return (T)control;
+         foreach (System.Windows.Forms.Control child in control.Controls)
+         {
+            T found = Find<T>(child);
+            if (found != null) return found;
+         }
+         return null;
+      }
+
+      public static System.Collections.Generic.List<T> FindAll<T>(System.Windows.Forms.Control control) where T : System.Windows.Forms.Control
+      {
+         System.Collections.Generic.List<T> found = new System.Collections.Generic.List<T>();
+         foreach (System.Windows.Forms.Control child in control.Controls)
+         {
+            if (child is T) found.Add((T)child);
+            found.AddRange(FindAll<T>(child));
+         }
+         return found;
+      }
+
+      public static string DepotUrl(string file = "index.xml")
+      {
+         return new Uri(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "depot", file)).AbsoluteUri;
       }
 
       public static Service LoadServer()
@@ -63,6 +122,52 @@ namespace Tests
       public static RbdApi.RulePattern[] Pattern(string attribute, string pattern)
       {
          return new[] { new RbdApi.RulePattern { attribute = attribute, type = "none", pattern = pattern } };
+      }
+   }
+}
+
+namespace Tests
+{
+   /// <summary>
+   /// The plug-in loaded the way the host stand-in loads it: every server of a fresh inventory logged in.
+   /// </summary>
+   sealed class PluginRun : IDisposable
+   {
+      public readonly Service Service;
+      public readonly VIApp App = new VIApp();
+      public readonly autodeploy.autoDeployPlugin Plugin = new autodeploy.autoDeployPlugin();
+      public readonly autodeploy.pvMainPXE View;
+      public readonly string CfgDir;
+
+      public PluginRun(string cfgDir = null)
+      {
+         Service = Support.LoadServer();
+         App.Servers.AddRange(ServiceManager.LoginAll());
+         CfgDir = autodeploy.Settings.cfgDir = cfgDir ?? Support.TempDir();
+         Plugin.Load(App);
+         View = (autodeploy.pvMainPXE)App.Views[0].Value;
+         Support.WaitFor(() => VCenter.hosts.Count == 3);
+         View.RefreshHosts();
+      }
+
+      public autodeploy.VCenter VCenter
+      {
+         get { return autodeploy.Globals.vCenter[Service.ServerUuid]; }
+      }
+
+      public pxeHostSystem Host(string name)
+      {
+         return VCenter.hosts.Find(h => h.GetName() == name);
+      }
+
+      public string[] HostRows()
+      {
+         return View.lvHosts.Items.Cast<System.Windows.Forms.ListViewItem>().Select(i => i.Text + " " + i.SubItems[2].Text).OrderBy(s => s).ToArray();
+      }
+
+      public void Dispose()
+      {
+         Plugin.Unload();
       }
    }
 }

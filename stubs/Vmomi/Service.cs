@@ -15,14 +15,15 @@ using VirtualInfrastructure;
 namespace VirtualInfrastructure
 {
    /// <summary>
-   /// Any object living on a server; its guid (server uuid, type name, id) keys Service.ManagedObjects.
+   /// Any object living on a server; its guid (server uuid, type name, id) keys Service.ManagedObjects and is also
+   /// its Suid, the id that tells it apart from every other object of any server.
    /// </summary>
    public class ManagedObject
    {
       public readonly VmomiSupport.Service Service;
       public string Id { get; private set; }
       public string ServerUuid { get; private set; }
-      public string Suid { get { return ServerUuid; } }
+      public string Suid { get { return ToGuid(ServerUuid, WsdlTypeName, Id); } }
       public string WsdlTypeName { get; private set; }
 
       public ManagedObject(VmomiSupport.Service service, string wsdlTypeName, string id)

@@ -115,7 +115,7 @@ namespace autodeploy.Wizard.AddRules
             case "model":
                model = rulePattern.pattern;
                break;
-            case "oemString":
+            case "oemstring":
                oemString = rulePattern.pattern;
                break;
             case "mac":

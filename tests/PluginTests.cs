@@ -1,0 +1,140 @@
+using System;
+using System.Linq;
+using System.Net;
+using System.Threading;
+using System.Windows.Forms;
+using autodeploy;
+using autodeploy.Forms;
+using EvteTo.net.RBDAutomation;
+using EvteTo.net.RBDAutomation.Types;
+using Vmomi;
+using VpxClientCommon.Util;
+using Xunit;
+
+namespace Tests
+{
+   public class PluginTests
+   {
+      [Fact]
+      public void StartListsThePxeHostsOfServersWithTheDeployExtension()
+      {
+         using (PluginRun run = new PluginRun())
+         {
+            Assert.Equal(new[] { run.Service.ServerUuid }, Globals.vCenter.Keys);
+            Assert.Equal(new[] { "esx1.example.test connected", "esx3.example.test disconnected", "esx4.example.test connected" }, run.HostRows());
+            Assert.Equal("vc1", run.VCenter.InstanceName);
+            Assert.NotNull(Globals.imageBuilder);
+            Assert.Single(run.App.HostMenuItems);
+         }
+      }
+
+      [Fact]
+      public void MonitorAddsRemovesAndRefreshesHosts()
+      {
+         using (PluginRun run = new PluginRun())
+         {
+            Thread.Sleep(11000); // the monitor waits ten seconds before its first update
+            HostSystem esx9 = new HostSystem(run.Service, "host-99", "esx9.example.test");
+            esx9.Options.Append(new Vmomi.Option.OptionValue { Key = "UserVars.PXEBootEnabled", Value = "1" });
+            run.Service.AddHost((ManagedEntity)run.Service.Find("Folder", "group-h10"), esx9);
+            Support.WaitFor(() => run.HostRows().Contains("esx9.example.test connected"));
+            run.Service.RemoveHost(Support.Host(run.Service, "host-32"));
+            Support.WaitFor(() => !run.HostRows().Contains("esx4.example.test connected"));
+            run.Service.ChangeHost(Support.Host(run.Service, "host-21"), h => h.State = HostSystem.ConnectionState.disconnected);
+            Support.WaitFor(() => run.HostRows().Contains("esx1.example.test disconnected"));
+            Assert.Equal(new[] { "esx1.example.test", "esx3.example.test", "esx9.example.test" }, run.VCenter.hosts.Select(h => h.GetName()).OrderBy(n => n));
+         }
+      }
+
+      static ToolStripMenuItem WakeOnLanItem(PluginRun run, string hostId)
+      {
+         return run.App.CreateHostMenu(Support.Host(run.Service, hostId)).Single();
+      }
+
+      [Fact]
+      public void WakeOnLanSendsTheMacsOfNicsThatSupportIt()
+      {
+         using (PluginRun run = new PluginRun())
+         {
+            WakeOnLanItem(run, "host-21").PerformClick();
+            Vmomi.Host.WakeOnLanConfig sent = Support.Host(run.Service, "host-21").WakeOnLanSent.Single();
+            Assert.Equal(new[] { "02:00:00:00:01:01" }, sent.MacAddress);
+            Assert.Equal("255.255.255.255", sent.BroadcastAddress);
+
+            Dialogs.Shown.Clear();
+            WakeOnLanItem(run, "host-32").PerformClick();
+            Assert.Empty(Support.Host(run.Service, "host-32").WakeOnLanSent.Single().MacAddress);
+            Assert.Contains("Wake on Line: WOL not supported from this host", Dialogs.Shown);
+         }
+      }
+
+      [Fact]
+      public void WakeOnLanItemIsDisabledForADisconnectedHost()
+      {
+         using (PluginRun run = new PluginRun())
+         {
+            foreach (string id in new[] { "host-31", "host-21" })
+            {
+               ToolStripMenuItem item = WakeOnLanItem(run, id);
+               using (ContextMenuStrip menu = new ContextMenuStrip())
+               {
+                  menu.Items.Add(item);
+                  menu.Show(new System.Drawing.Point(10, 10));
+                  Support.WaitFor(() => item.Enabled == (id == "host-21"), 5);
+                  menu.Close();
+               }
+            }
+         }
+      }
+
+      [Fact]
+      public void RuleListShowsEachRuleWithItsActiveFlag()
+      {
+         using (PluginRun run = new PluginRun())
+         {
+            RbdClient client = run.VCenter.rdbClient;
+            DeployRule active = client.NewDeployRule("active", Support.ImageProfile("std"), null, null, null);
+            client.NewDeployRule("idle", Support.ImageProfile("std"), null, null, Support.Pattern("vendor", "Example Systems"));
+            client.ActivateDeployRule(new DeployRuleWrapper[] { active });
+            run.VCenter.refresh();
+            run.View.RefreshRules();
+            Assert.Equal(new[] { "active vc1 Yes ", "idle vc1 No vendor=Example Systems" },
+               run.View.lvRules.Items.Cast<ListViewItem>().Select(i => string.Join(" ", i.SubItems.Cast<ListViewItem.ListViewSubItem>().Take(4).Select(s => s.Text))).OrderBy(s => s));
+         }
+      }
+
+      [Fact]
+      public void BackupConfigurationIsShownInAMessage()
+      {
+         using (PluginRun run = new PluginRun())
+         {
+            FormMessage shown = null;
+            run.View.ShowDialog = f => { shown = (FormMessage)f; return DialogResult.OK; };
+            string result = run.View.BackupConfiguration(run.Host("esx1.example.test"));
+            Assert.StartsWith("file://", result);
+            Assert.Equal(result, shown.message);
+            Assert.Contains("esx1.example.test", System.IO.File.ReadAllText(new Uri(result).LocalPath));
+         }
+      }
+
+      [Fact]
+      public void IpAddressEditChecksAddressesAndGivesTheLastOfARange()
+      {
+         IPAddressEdit ip = new IPAddressEdit { AddressString = "10.0.0.250" };
+         Assert.True(ip.ipAddressValidate());
+         Assert.True(ip.noZero());
+         Assert.Equal("10.0.0.254", ip.getIpMaxRange(5, IPAddress.Parse("255.255.255.0")));
+         ip.AddressString = "0.0.0.0";
+         Assert.False(ip.noZero());
+         IPAddressEdit mask = new IPAddressEdit { Mask = true, AddressString = "255.0.255.0" };
+         Assert.False(mask.ipAddressValidate());
+      }
+
+      [Fact]
+      public void MacBoxGivesTheLastMacOfARange()
+      {
+         matb mac = new matb { Mac = "00:50:56:00:00:fe" };
+         Assert.Equal("00:50:56:00:01:01", mac.getMacMaxRange(4), StringComparer.OrdinalIgnoreCase);
+      }
+   }
+}
