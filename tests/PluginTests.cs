@@ -136,5 +136,33 @@ namespace Tests
          matb mac = new matb { Mac = "00:50:56:00:00:fe" };
          Assert.Equal("00:50:56:00:01:01", mac.getMacMaxRange(4), StringComparer.OrdinalIgnoreCase);
       }
+
+      [Fact]
+      public void ViewTabsAreFoundByButtonViewAndViewId()
+      {
+         pvMainPXE view = new pvMainPXE();
+         object tabs = typeof(pvMainPXE).GetField("tabs", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(view);
+         Func<string, object, EvteTo.CustomControls.TabData> find = (method, key) => (EvteTo.CustomControls.TabData)tabs.GetType().GetMethod(method).Invoke(tabs, new[] { key });
+         EvteTo.CustomControls.TabData rules = find("TabById", "Rules");
+         Assert.Same(rules, find("TabByName", "Rules"));
+         Assert.Same(rules, find("TabByView", rules.View));
+         Assert.Same(rules, find("TabByViewId", pvMainPXE.RulesView));
+         Assert.Null(find("TabById", "Nothing"));
+      }
+
+      [Fact]
+      public void ImageColumnMakesRoomForItsImageAndKeepsItWhenCloned()
+      {
+         autodeploy.Controls.GridView.GridViewExImageColumn column = new autodeploy.Controls.GridView.GridViewExImageColumn();
+         using (DataGridView grid = new DataGridView())
+         {
+            grid.Columns.Add(column);
+            column.Image = new System.Drawing.Bitmap(16, 12);
+            Assert.Equal(16, column.DefaultCellStyle.Padding.Left);
+         }
+         column.ReadOnly = false;
+         Assert.True(column.ReadOnly);
+         Assert.Same(column.Image, ((autodeploy.Controls.GridView.GridViewExImageColumn)column.Clone()).Image);
+      }
    }
 }

@@ -79,7 +79,8 @@ namespace autodeploy
          if (separators.IndexOf(e.KeyChar) >= 0)
          {
             e.Handled = true;
-            if (boxes[i].TextLength > 0 && i < boxes.Length - 1)
+            // A box just entered has all its text selected: the separator typed after a full box stays there.
+            if (boxes[i].TextLength > boxes[i].SelectionLength && i < boxes.Length - 1)
                FocusBox(i + 1);
          }
          else if (!Char.IsControl(e.KeyChar) && !(hex ? Uri.IsHexDigit(e.KeyChar) : Char.IsDigit(e.KeyChar)))
