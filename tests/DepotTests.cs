@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Tests
 {
-   public class DepotTests
+   public class DepotTests : SilentDialogs
    {
       [Fact]
       public void DepotIsConnectedFromTheTabAndVibsAddedThroughTheWizard()
@@ -28,13 +28,13 @@ namespace Tests
             run.View.ShowDialog = Support.Drive<FormAddVibs>(w =>
             {
                ListView packages = Support.Find<ListView>(w.CurrentPage);
-               Assert.DoesNotContain(packages.Items.Cast<ListViewItem>(), i => i.Text == "net-e1000");
-               packages.Items.Cast<ListViewItem>().Single(i => i.Text == "tools-light").Checked = true;
+               Assert.DoesNotContain(packages.Items.Cast<ListViewItem>(), i => i.Text == "network-driver");
+               packages.Items.Cast<ListViewItem>().Single(i => i.Text == "guest-tools").Checked = true;
                Assert.True(w.Next());
                Assert.True(w.Finish());
             });
             run.View.AddVibs(profile);
-            Assert.Contains(Globals.imageBuilder.GetProfiles(new[] { profile.Name }, null, null, null)[0].VibList, p => p.Name == "tools-light");
+            Assert.Contains(Globals.imageBuilder.GetProfiles(new[] { profile.Name }, null, null, null)[0].VibList, p => p.Name == "guest-tools");
             Assert.Contains(run.View.lvProfiles.Items.Cast<ListViewItem>(), i => i.Text == profile.Name && i.SubItems[4].Text == "4");
          }
       }
@@ -42,7 +42,12 @@ namespace Tests
       [Fact]
       public void SummaryListsEveryChosenPackage()
       {
-         SoftwarePackage[] chosen = new EvteTo.net.ImageBuilder.ImageBuilder(new System.Collections.Generic.Dictionary<string, Vmomi.ServiceInstanceContent>()).GetPackages(new[] { "tools-light", "scsi-mpt" }, null, null, false, null, null).ToArray();
+         VmomiSupport.Service service = Support.LoadServer();
+         VmomiSupport.ServiceManager.Login(service);
+         EvteTo.net.ImageBuilder.ImageBuilder builder = new EvteTo.net.ImageBuilder.ImageBuilder(
+            new System.Collections.Generic.Dictionary<string, Vmomi.ServiceInstanceContent> { { service.ServerUuid, service.ServiceInstance.RetrieveContent() } });
+         builder.ConnectDepot(service.ServerUuid, Support.DepotUrl());
+         SoftwarePackage[] chosen = builder.GetPackages(new[] { "guest-tools", "scsi-driver" }, null, null, false, null, null).ToArray();
          TocAddVibsSummary summary = new TocAddVibsSummary(new autodeploy.Wizard.AddRules.FormAddRules()) { softwarePackage = chosen };
          summary.OnActivate();
          Assert.Equal(2, chosen.Length);

@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Tests
 {
-   public class HostTests
+   public class HostTests : SilentDialogs
    {
       static void ActivateRuleWithHostProfile(PluginRun run)
       {
@@ -33,19 +33,19 @@ namespace Tests
          using (PluginRun run = new PluginRun(cfgDir))
          {
             ActivateRuleWithHostProfile(run);
-            pxeHostSystem esx1 = run.Host("esx1.example.test");
+            pxeHostSystem host1 = run.Host("host1.example.test");
             Dialogs.Shown.Clear();
-            run.View.RepairCompliance(esx1);
-            Assert.Contains(Dialogs.Shown, m => m.StartsWith("Error: Test the compliance of esx1.example.test"));
-            run.View.TestCompliance(esx1);
-            Assert.Equal("Not compliant", Compliance(run, "esx1.example.test"));
-            run.View.RepairCompliance(esx1);
-            Assert.Equal("Compliant", Compliance(run, "esx1.example.test"));
+            run.View.RepairCompliance(host1);
+            Assert.Contains(Dialogs.Shown, m => m.StartsWith("Error: Test the compliance of host1.example.test"));
+            run.View.TestCompliance(host1);
+            Assert.Equal("Not compliant", Compliance(run, "host1.example.test"));
+            run.View.RepairCompliance(host1);
+            Assert.Equal("Compliant", Compliance(run, "host1.example.test"));
          }
          using (PluginRun again = new PluginRun(cfgDir))
          {
-            Assert.Equal(DeployRuleCheckStatus.Compliant, again.Host("esx1.example.test").testResult.Status);
-            Assert.Equal("Compliant", Compliance(again, "esx1.example.test"));
+            Assert.Equal(DeployRuleCheckStatus.Compliant, again.Host("host1.example.test").testResult.Status);
+            Assert.Equal("Compliant", Compliance(again, "host1.example.test"));
          }
       }
 
@@ -69,7 +69,7 @@ namespace Tests
                Assert.True(w.Next());
                Assert.True(w.Finish());
             });
-            run.View.AnswerTemplate(run.Host("esx1.example.test"));
+            run.View.AnswerTemplate(run.Host("host1.example.test"));
          }
          using (PluginRun again = new PluginRun(cfgDir))
          {

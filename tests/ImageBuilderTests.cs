@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Tests
 {
-   public class ImageBuilderTests
+   public class ImageBuilderTests : SilentDialogs
    {
       static readonly string Depot = new Uri(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "depot", "index.xml")).AbsoluteUri;
       static readonly string AddonDepot = new Uri(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "depot", "addon-index.xml")).AbsoluteUri;
@@ -94,8 +94,8 @@ namespace Tests
          builder.AddProfilePackage(clone, new[] { Package("storage-agent") }, false);
          Assert.Contains(Profile(clone.Name).VibList, p => p.Name == "storage-agent");
          string[] warnings;
-         builder.RemoveProfilePackage(clone, new[] { Package("storage-agent"), Package("tools-light") }, out warnings, false);
-         Assert.Equal(new[] { "Package tools-light 5.0.0-1.10 could not be found in image profile " + clone.Name + ", not removing." }, warnings);
+         builder.RemoveProfilePackage(clone, new[] { Package("storage-agent"), Package("guest-tools") }, out warnings, false);
+         Assert.Equal(new[] { "Package guest-tools 5.0.0-1.10 could not be found in image profile " + clone.Name + ", not removing." }, warnings);
          Assert.DoesNotContain(Profile(clone.Name).VibList, p => p.Name == "storage-agent");
          builder.SetImageProfile(clone, null, null, "changed", AcceptanceLevels.none, false, null, false);
          Assert.Equal("changed", Profile(clone.Name).Description);
@@ -113,7 +113,7 @@ namespace Tests
          ImageProfile standard = Profile("standard");
          string[] warnings;
          Assert.Throws<ReadOnlyProfileException>(() => builder.AddProfilePackage(standard, new[] { Package("storage-agent") }, false));
-         Assert.Throws<ReadOnlyProfileException>(() => builder.RemoveProfilePackage(standard, new[] { Package("tools-light") }, out warnings, false));
+         Assert.Throws<ReadOnlyProfileException>(() => builder.RemoveProfilePackage(standard, new[] { Package("guest-tools") }, out warnings, false));
          Assert.Throws<ReadOnlyProfileException>(() => builder.SetImageProfile(standard, "x", null, null, AcceptanceLevels.none, false, null, false));
       }
 
@@ -141,10 +141,10 @@ namespace Tests
       public void ComparedProfilesShowTheirDifferences()
       {
          ImageProfileDiff diff = builder.CompareProfiles(Profile("standard"), Profile("storage"));
-         Assert.Equal(new[] { "tools-light" }, diff.OnlyInLeft.Select(p => p.Name));
+         Assert.Equal(new[] { "guest-tools" }, diff.OnlyInLeft.Select(p => p.Name));
          Assert.Equal(new[] { "storage-agent" }, diff.OnlyInRight.Select(p => p.Name));
          Assert.Equal(new[] { "5.0.0-2.20" }, diff.DifferentVersionRight.Select(p => p.Version));
-         Assert.Equal(new[] { "net-e1000", "scsi-mpt" }, diff.Same.Select(p => p.Name).OrderBy(n => n));
+         Assert.Equal(new[] { "network-driver", "scsi-driver" }, diff.Same.Select(p => p.Name).OrderBy(n => n));
       }
 
       [Fact]
@@ -154,8 +154,8 @@ namespace Tests
          ImageProfile standard = Profile("standard");
          builder.IsoExport(service.ServerUuid, standard, Path.Combine(dir, "a.iso"), false, false, false);
          builder.BundleExport(service.ServerUuid, standard, Path.Combine(dir, "a.zip"), false, false, false);
-         Assert.Contains("tools-light", File.ReadAllText(Path.Combine(dir, "a.iso")));
-         Assert.Contains("tools-light", File.ReadAllText(Path.Combine(dir, "a.zip")));
+         Assert.Contains("guest-tools", File.ReadAllText(Path.Combine(dir, "a.iso")));
+         Assert.Contains("guest-tools", File.ReadAllText(Path.Combine(dir, "a.zip")));
          builder.BundleCommit(service.ServerUuid, standard, Path.Combine(dir, "b.zip"), false, false, true);
          Assert.Equal(ImageBuilder.com_evteto_rbd_commitBundle, LastTask().DescriptionId);
          for (int i = 0; i < 50 && !File.Exists(Path.Combine(dir, "b.zip")); i++) Thread.Sleep(100);

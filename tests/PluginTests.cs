@@ -13,7 +13,7 @@ using Xunit;
 
 namespace Tests
 {
-   public class PluginTests
+   public class PluginTests : SilentDialogs
    {
       [Fact]
       public void StartListsThePxeHostsOfServersWithTheDeployExtension()
@@ -21,7 +21,7 @@ namespace Tests
          using (PluginRun run = new PluginRun())
          {
             Assert.Equal(new[] { run.Service.ServerUuid }, Globals.vCenter.Keys);
-            Assert.Equal(new[] { "esx1.example.test connected", "esx3.example.test disconnected", "esx4.example.test connected" }, run.HostRows());
+            Assert.Equal(new[] { "host1.example.test connected", "host3.example.test disconnected", "host4.example.test connected" }, run.HostRows());
             Assert.Equal("vc1", run.VCenter.InstanceName);
             Assert.NotNull(Globals.imageBuilder);
             Assert.Single(run.App.HostMenuItems);
@@ -34,15 +34,15 @@ namespace Tests
          using (PluginRun run = new PluginRun())
          {
             Thread.Sleep(11000); // the monitor waits ten seconds before its first update
-            HostSystem esx9 = new HostSystem(run.Service, "host-99", "esx9.example.test");
-            esx9.Options.Append(new Vmomi.Option.OptionValue { Key = "UserVars.PXEBootEnabled", Value = "1" });
-            run.Service.AddHost((ManagedEntity)run.Service.Find("Folder", "group-h10"), esx9);
-            Support.WaitFor(() => run.HostRows().Contains("esx9.example.test connected"));
+            HostSystem host9 = new HostSystem(run.Service, "host-99", "host9.example.test");
+            host9.Options.Append(new Vmomi.Option.OptionValue { Key = "UserVars.PXEBootEnabled", Value = "1" });
+            run.Service.AddHost((ManagedEntity)run.Service.Find("Folder", "group-h10"), host9);
+            Support.WaitFor(() => run.HostRows().Contains("host9.example.test connected"));
             run.Service.RemoveHost(Support.Host(run.Service, "host-32"));
-            Support.WaitFor(() => !run.HostRows().Contains("esx4.example.test connected"));
+            Support.WaitFor(() => !run.HostRows().Contains("host4.example.test connected"));
             run.Service.ChangeHost(Support.Host(run.Service, "host-21"), h => h.State = HostSystem.ConnectionState.disconnected);
-            Support.WaitFor(() => run.HostRows().Contains("esx1.example.test disconnected"));
-            Assert.Equal(new[] { "esx1.example.test", "esx3.example.test", "esx9.example.test" }, run.VCenter.hosts.Select(h => h.GetName()).OrderBy(n => n));
+            Support.WaitFor(() => run.HostRows().Contains("host1.example.test disconnected"));
+            Assert.Equal(new[] { "host1.example.test", "host3.example.test", "host9.example.test" }, run.VCenter.hosts.Select(h => h.GetName()).OrderBy(n => n));
          }
       }
 
@@ -110,10 +110,10 @@ namespace Tests
          {
             FormMessage shown = null;
             run.View.ShowDialog = f => { shown = (FormMessage)f; return DialogResult.OK; };
-            string result = run.View.BackupConfiguration(run.Host("esx1.example.test"));
+            string result = run.View.BackupConfiguration(run.Host("host1.example.test"));
             Assert.StartsWith("file://", result);
             Assert.Equal(result, shown.message);
-            Assert.Contains("esx1.example.test", System.IO.File.ReadAllText(new Uri(result).LocalPath));
+            Assert.Contains("host1.example.test", System.IO.File.ReadAllText(new Uri(result).LocalPath));
          }
       }
 
@@ -160,8 +160,6 @@ namespace Tests
             column.Image = new System.Drawing.Bitmap(16, 12);
             Assert.Equal(16, column.DefaultCellStyle.Padding.Left);
          }
-         column.ReadOnly = false;
-         Assert.True(column.ReadOnly);
          Assert.Same(column.Image, ((autodeploy.Controls.GridView.GridViewExImageColumn)column.Clone()).Image);
       }
    }

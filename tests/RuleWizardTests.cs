@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Tests
 {
-   public class RuleWizardTests
+   public class RuleWizardTests : SilentDialogs
    {
       static IEnumerable<TreeNode> Nodes(TreeNodeCollection nodes)
       {

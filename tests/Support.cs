@@ -18,10 +18,6 @@ namespace Tests
    /// </summary>
    static class Support
    {
-      static Support()
-      {
-         VpxClientCommon.Util.Dialogs.Silent = true;
-      }
 
       public static void WaitFor(Func<bool> condition, int seconds = 20)
       {
@@ -128,6 +124,17 @@ namespace Tests
 
 namespace Tests
 {
+   /// <summary>
+   /// The base of every test class: whichever test runs first, messages are recorded in Dialogs.Shown, not shown.
+   /// </summary>
+   public abstract class SilentDialogs
+   {
+      static SilentDialogs()
+      {
+         VpxClientCommon.Util.Dialogs.Silent = true;
+      }
+   }
+
    /// <summary>
    /// The plug-in loaded the way the host stand-in loads it: every server of a fresh inventory logged in.
    /// </summary>

@@ -52,6 +52,9 @@ namespace autodeploy
          // Servers load their hosts on pool threads after answering, so the list catches up with them here.
          syncTimer.Tick += delegate { Run(delegate { if (AllHosts().Count != lvHosts.Items.Count) RefreshHosts(); }); };
          syncTimer.Start();
+         // The handle is made on the thread that loads the plug-in, so that updates from the servers' pool threads
+         // go through Run to that thread even before the host shows the view.
+         CreateHandle();
       }
 
       ListView AddTab(FlowLayoutPanel bar, ViewID id, string[] columns, params Control[] buttons)

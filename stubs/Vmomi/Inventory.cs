@@ -262,7 +262,6 @@ namespace Vmomi.Profile
    {
       public string Path { get; set; }
       public string PolicyId { get; set; }
-      public string HostPortGroup { get; set; }
       public bool Mandatory { get; set; }
       public string Kind { get; set; }
    }

@@ -101,7 +101,6 @@ namespace VmomiSupport
                {
                   Path = (string)a.Attribute("path"),
                   PolicyId = (string)a.Attribute("policyId"),
-                  HostPortGroup = (string)a.Attribute("portGroup"),
                   Mandatory = (bool?)a.Attribute("mandatory") ?? false,
                   Kind = (string)a.Attribute("kind")
                });

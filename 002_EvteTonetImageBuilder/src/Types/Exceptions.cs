@@ -8,21 +8,16 @@ namespace EvteTo.net.ImageBuilder.Types
     }
 
     /// <summary>
-    /// Validation failure; the message ends with the list of errors, which Errors also holds.
+    /// Validation failure; the message ends with the list of errors.
     /// </summary>
     public class EsxImageProfileValidationError : Exception
     {
-        public string[] Errors { get; private set; }
-
         public EsxImageProfileValidationError(string message) : this(message, new string[0]) { }
 
         public EsxImageProfileValidationError(string[] errors) : this("The image profile fails validation:", errors) { }
 
         public EsxImageProfileValidationError(string message, string[] errors)
-            : base(errors.Length == 0 ? message : message + Environment.NewLine + string.Join(Environment.NewLine, errors))
-        {
-            Errors = errors;
-        }
+            : base(errors.Length == 0 ? message : message + Environment.NewLine + string.Join(Environment.NewLine, errors)) { }
     }
 
     public class DepotConnectError : Exception

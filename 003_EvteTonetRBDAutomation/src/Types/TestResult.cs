@@ -5,20 +5,18 @@ using RbdApi = EvteTo.net.ImageBuilder.Rbd;
 namespace EvteTo.net.RBDAutomation.Types
 {
    /// <summary>
-   /// The result of a host's compliance test: one check per item kind. Saved to a file, so the host is kept by
-   /// its id; the HostSystem itself is set again when the result is loaded (see pxeHostSystem).
+   /// The result of a host's compliance test: one check per item kind. Saved to a file without the HostSystem,
+   /// which is set again when the result is loaded (see pxeHostSystem).
    /// </summary>
    [Serializable]
    public class TestResult
    {
-      public readonly String VMHostId;
       public readonly RbdApi.RuleSetCheckResult[] ItemList;
       [NonSerialized]
       private HostSystem _vmHost;
 
       public TestResult(RbdClient client, HostSystem host, RbdApi.RuleSetCheckResult[] itemList)
       {
-         VMHostId = host.Id;
          _vmHost = host;
          ItemList = itemList;
       }
