@@ -21,16 +21,11 @@ namespace autodeploy.Wizard.AddProfileTemplate
       TocSummary myTocSummary;
 
       /// <summary>
-      /// Required designer variable.
-      /// </summary>
-      private System.ComponentModel.IContainer components = null;
-
-      /// <summary>
       /// The pages start from the host's saved template when it has one, so they show the answers given before.
       /// </summary>
       public FormAddProfileTemplate(VCenter _vCenter, pxeHostSystem _host, Vmomi.Profile.Profile profile)
       {
-         InitializeComponent();
+         Name = "FormAddProfileTemplate";
 
          vCenter = _vCenter;
          host = _host;
@@ -136,52 +131,5 @@ namespace autodeploy.Wizard.AddProfileTemplate
          rtf.Append("}");
          return rtf.ToString();
       }
-
-   #region CODE_FROM_VISUAL_STUDIO
-
-      /// <summary>
-      /// Clean up any resources being used.
-      /// </summary>
-      protected override void Dispose(bool disposing)
-      {
-         if (disposing)
-         {
-            if (components != null)
-               components.Dispose();
-         }
-         base.Dispose(disposing);
-      }
-
-      #region Windows Form Designer generated code
-
-        /// <summary>
-        /// Required method for Designer support - do not modify
-        /// the contents of this method with the code editor.
-        /// </summary>
-        private void InitializeComponent()
-        {
-            ((System.ComponentModel.ISupportInitialize)(this.picWatermark)).BeginInit();
-            this.pnlHeading.SuspendLayout();
-            this.pnlButtons.SuspendLayout();
-            this.mPnlWait.SuspendLayout();
-            this.SuspendLayout();
-            // 
-            // tocTOC
-            // 
-            this.tocTOC.LineColor = System.Drawing.Color.Black;
-            // 
-            // FormAddProfileTemplate
-            // 
-            this.ClientSize = new System.Drawing.Size(768, 491);
-            this.Name = "FormAddProfileTemplate";
-            ((System.ComponentModel.ISupportInitialize)(this.picWatermark)).EndInit();
-            this.pnlHeading.ResumeLayout(false);
-            this.pnlButtons.ResumeLayout(false);
-            this.mPnlWait.ResumeLayout(false);
-            this.ResumeLayout(false);
-        }
-
-      #endregion
-   #endregion
    }
 }

@@ -18,14 +18,9 @@ namespace autodeploy.Wizard.AddVibs
       TocSelectVibs     myTocSelectVibs     = null;
       TocAddVibsSummary myTocAddVibsSummary = null;
 
-      /// <summary>
-      /// Required designer variable.
-      /// </summary>
-      private System.ComponentModel.IContainer components = null;
-
       public FormAddVibs(ImageProfile _profile)
       {
-         InitializeComponent();
+         Name = "FormAddVibs";
 
          profile = _profile;
          myTocSelectVibs     = new TocSelectVibs(this, profile);
@@ -73,52 +68,5 @@ namespace autodeploy.Wizard.AddVibs
             break;
          }
       }
-
-   #region CODE_FROM_VISUAL_STUDIO
-
-      /// <summary>
-      /// Clean up any resources being used.
-      /// </summary>
-      protected override void Dispose(bool disposing)
-      {
-         if (disposing)
-         {
-            if (components != null)
-               components.Dispose();
-         }
-         base.Dispose(disposing);
-      }
-
-      #region Windows Form Designer generated code
-
-        /// <summary>
-        /// Required method for Designer support - do not modify
-        /// the contents of this method with the code editor.
-        /// </summary>
-        private void InitializeComponent()
-        {
-            ((System.ComponentModel.ISupportInitialize)(this.picWatermark)).BeginInit();
-            this.pnlHeading.SuspendLayout();
-            this.pnlButtons.SuspendLayout();
-            this.mPnlWait.SuspendLayout();
-            this.SuspendLayout();
-            // 
-            // tocTOC
-            // 
-            this.tocTOC.LineColor = System.Drawing.Color.Black;
-            // 
-            // FormAddVibs
-            // 
-            this.ClientSize = new System.Drawing.Size(768, 491);
-            this.Name = "FormAddVibs";
-            ((System.ComponentModel.ISupportInitialize)(this.picWatermark)).EndInit();
-            this.pnlHeading.ResumeLayout(false);
-            this.pnlButtons.ResumeLayout(false);
-            this.mPnlWait.ResumeLayout(false);
-            this.ResumeLayout(false);
-        }
-
-      #endregion
-   #endregion
    }
 }
