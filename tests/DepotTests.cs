@@ -42,12 +42,7 @@ namespace Tests
       [Fact]
       public void SummaryListsEveryChosenPackage()
       {
-         VmomiSupport.Service service = Support.LoadServer();
-         VmomiSupport.ServiceManager.Login(service);
-         EvteTo.net.ImageBuilder.ImageBuilder builder = new EvteTo.net.ImageBuilder.ImageBuilder(
-            new System.Collections.Generic.Dictionary<string, Vmomi.ServiceInstanceContent> { { service.ServerUuid, service.ServiceInstance.RetrieveContent() } });
-         builder.ConnectDepot(service.ServerUuid, Support.DepotUrl());
-         SoftwarePackage[] chosen = builder.GetPackages(new[] { "guest-tools", "scsi-driver" }, null, null, false, null, null).ToArray();
+         SoftwarePackage[] chosen = Support.Builder(Support.LoadServer()).GetPackages(new[] { "guest-tools", "scsi-driver" }, null, null, false, null, null).ToArray();
          TocAddVibsSummary summary = new TocAddVibsSummary(new autodeploy.Wizard.AddRules.FormAddRules()) { softwarePackage = chosen };
          summary.OnActivate();
          Assert.Equal(2, chosen.Length);

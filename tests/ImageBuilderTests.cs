@@ -13,17 +13,15 @@ namespace Tests
 {
    public class ImageBuilderTests : SilentDialogs
    {
-      static readonly string Depot = new Uri(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "depot", "index.xml")).AbsoluteUri;
-      static readonly string AddonDepot = new Uri(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "depot", "addon-index.xml")).AbsoluteUri;
+      static readonly string Depot = Support.DepotUrl();
+      static readonly string AddonDepot = Support.DepotUrl("addon-index.xml");
 
       readonly Service service = Support.LoadServer();
       readonly ImageBuilder builder;
 
       public ImageBuilderTests()
       {
-         ServiceManager.Login(service);
-         builder = new ImageBuilder(new Dictionary<string, ServiceInstanceContent> { { service.ServerUuid, service.ServiceInstance.RetrieveContent() } });
-         builder.ConnectDepot(service.ServerUuid, Depot);
+         builder = Support.Builder(service);
       }
 
       TaskInfo LastTask()

@@ -81,6 +81,18 @@ namespace Tests
          return ServiceManager.LoadInventory()[0];
       }
 
+      /// <summary>
+      /// An image builder on the server, with the sample depot connected.
+      /// </summary>
+      public static EvteTo.net.ImageBuilder.ImageBuilder Builder(Service service)
+      {
+         ServiceManager.Login(service);
+         EvteTo.net.ImageBuilder.ImageBuilder builder = new EvteTo.net.ImageBuilder.ImageBuilder(
+            new System.Collections.Generic.Dictionary<string, ServiceInstanceContent> { { service.ServerUuid, service.ServiceInstance.RetrieveContent() } });
+         builder.ConnectDepot(service.ServerUuid, DepotUrl());
+         return builder;
+      }
+
       public static RbdClient Client(Service service, string savePath = null)
       {
          ServerInfo server = ServiceManager.Login(service);
