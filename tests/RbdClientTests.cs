@@ -23,7 +23,7 @@ namespace Tests
          Vmomi.ServiceInstanceContent content = service.ServiceInstance.RetrieveContent();
          var stored = content.ExtensionManager.FindExtension("com.evteto.rbd");
          Assert.Equal("vc1", client.InstanceName);
-         Assert.Equal(21, stored.TaskList.Count);
+         Assert.Equal(20, stored.TaskList.Count);
          Assert.Contains(stored.TaskList, t => t.TaskID == RbdClient.com_evteto_rbd_CreateRule);
          Assert.NotEmpty(stored.ResourceList);
          RbdClientManager.DisposeRbdClient(client);
@@ -34,8 +34,12 @@ namespace Tests
       public void RuleGivesBackItsNameItemsAndPatterns()
       {
          RbdClient client = Support.Client(service);
-         client.NewDeployRule("rackA", Support.ImageProfile("std"), null, Support.HostProfile(service, 0), Support.Pattern("oemstring", "rack-a"));
+         Vmomi.Profile.Profile hostProfile = Support.HostProfile(service, 0);
+         client.NewDeployRule("rackA", Support.ImageProfile("std"), null, hostProfile, Support.Pattern("oemstring", "rack-a"));
          DeployRule rule = client.GetDeployRule(new[] { "rackA" }).Single();
+         service.ManagedObjects.Remove(hostProfile.Suid);
+         Assert.Throws<DeployAutomationError>(() => rule.ItemList);
+         service.ManagedObjects.Add(hostProfile.Suid, hostProfile);
          Assert.Equal("rackA", rule.Name);
          Assert.Equal("std", rule.ItemList.OfType<RemoteImageProfile>().Single().Name);
          Assert.Equal("hostprofile-1", rule.ItemList.OfType<Vmomi.Profile.Profile>().Single().Id);
@@ -84,6 +88,10 @@ namespace Tests
          Assert.Empty(client.GetLiveRuleSet().RuleList);
          client.DeleteDeployRule(new DeployRuleWrapper[] { b });
          Assert.Equal(new[] { "a" }, client.GetDeployRule(null).Select(r => r.Name));
+         client.AddDeployRule(new DeployRuleWrapper[] { a }, 0, true, RbdClient.com_evteto_rbd_ActivateRuleSet);
+         client.ActivateDeployRule(0);
+         Assert.Equal(new[] { "a" }, client.GetLiveRuleSet().RuleList.Select(r => r.Name));
+         Assert.Equal(TaskInfo.State.success, service.ServiceInstance.RetrieveContent().TaskManager.RecentTask.Last().State_);
       }
 
       [Fact]
@@ -190,6 +198,10 @@ namespace Tests
          string file = Path.Combine(Support.TempDir(), "object");
          Assert.True(FileObject.ObjectToFile(new ProfileParameterValueIpRange("10.0.0.5"), file));
          Assert.Equal("From:10.0.0.5 To:10.0.0.7", ((ProfileParameterValueIpRange)FileObject.FileToObject(file)).getRange(2));
+         Assert.True(FileObject.ObjectToFile(new System.Collections.ArrayList { "x" }, file));
+         Assert.Null(FileObject.FileToObject(file));
+         byte[] bytes = Convert.FromBase64String(FileObject.ObjectToString(new ProfileParameterValueIpRange("10.0.0.5")));
+         Assert.Equal("10.0.0.5", ((ProfileParameterValueIpRange)new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Deserialize(new MemoryStream(bytes))).startingAddress);
          Assert.Equal("00:50:56:00:01:00", new ProfileParameterValueMacRange("00:50:56:00:00:FF").getNext(1), StringComparer.OrdinalIgnoreCase);
          RemoteImageProfile profile = Support.ImageProfile("std");
          Assert.StartsWith("ip-Example-std-", profile.Uid);

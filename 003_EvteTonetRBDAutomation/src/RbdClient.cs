@@ -48,7 +48,7 @@ namespace EvteTo.net.RBDAutomation
         private string _instanceName;
         public static UploadMessageEventHandler uploadMessage;
         private string[] TaskID = new string[] {  com_evteto_rbd_CreateRule,com_evteto_rbd_RemoveRule,com_evteto_rbd_EditRule
-                                                  ,com_evteto_rbd_ApplyESXImageProfile,com_evteto_rbd_ApplyESXImageProfile
+                                                  ,com_evteto_rbd_ApplyESXImageProfile
                                                   ,com_evteto_rbd_CloneRule,com_evteto_rbd_ActivateRuleSet,com_evteto_rbd_DeactivateRuleSet
                                                   ,com_evteto_rbd_InjectIntoCache,com_evteto_rbd_RepairDeployRuleSetCompliance
                                                   ,com_evteto_rbd_TestDeployRuleSetCompliance,com_evteto_rbd_DownloadLogs,
@@ -189,14 +189,16 @@ namespace EvteTo.net.RBDAutomation
             taskInfo.Task.SetState(TaskInfo.State.running, null, null);
             try
             {
-                WebClient client = new WebClient();
-                taskInfo.Task.UpdateProgress(10);
-                // The session key goes into the query string so the log service can authenticate
-                // the download.
-                string logsAddr = String.Format("{0}?vimSessionKey={1}", RbdConnectivityService.FindServerAddress("logs"), VimClient.key);
-                client.DownloadFile(logsAddr, fileName);
-                taskInfo.Task.UpdateProgress(100);
-                taskInfo.Task.SetState(TaskInfo.State.success, null, null);
+                using (WebClient client = new WebClient())
+                {
+                    taskInfo.Task.UpdateProgress(10);
+                    // The session key goes into the query string so the log service can authenticate
+                    // the download.
+                    string logsAddr = String.Format("{0}?vimSessionKey={1}", RbdConnectivityService.FindServerAddress("logs"), VimClient.key);
+                    client.DownloadFile(logsAddr, fileName);
+                    taskInfo.Task.UpdateProgress(100);
+                    taskInfo.Task.SetState(TaskInfo.State.success, null, null);
+                }
             }
             catch (WebException webEx)
             {
@@ -213,13 +215,15 @@ namespace EvteTo.net.RBDAutomation
             taskInfo.Task.SetState(TaskInfo.State.running, null, null);
             try
             {
-                WebClient client = new WebClient();
-                taskInfo.Task.UpdateProgress(10);
-                // The "www" address is concatenated directly, so it must end with "/".
-                string tftp = RbdConnectivityService.FindServerAddress("www") + "rbd/deploy-tftp.zip";
-                client.DownloadFile(tftp, fileName);
-                taskInfo.Task.UpdateProgress(100);
-                taskInfo.Task.SetState(TaskInfo.State.success, null, null);
+                using (WebClient client = new WebClient())
+                {
+                    taskInfo.Task.UpdateProgress(10);
+                    // The "www" address is concatenated directly, so it must end with "/".
+                    string tftp = RbdConnectivityService.FindServerAddress("www") + "rbd/deploy-tftp.zip";
+                    client.DownloadFile(tftp, fileName);
+                    taskInfo.Task.UpdateProgress(100);
+                    taskInfo.Task.SetState(TaskInfo.State.success, null, null);
+                }
             }
             catch (WebException webEx)
             {
@@ -330,7 +334,7 @@ namespace EvteTo.net.RBDAutomation
                 rObj = new EventTypeInfo();
                 rObj.EventID = RbdClient.com_evteto_rbd_DeactivateRuleSet;
                 rObj.EventTypeSchema = "<EventType>" +
-                    "   <eventTypeID>cloneRule</eventTypeID>" +
+                    "   <eventTypeID>deactivateRuleSet</eventTypeID>" +
                     "   <description>Deactivate Rule Set</description>" +
                     "   <arguments>" +
                     "       <argument>" +
@@ -548,7 +552,7 @@ namespace EvteTo.net.RBDAutomation
                 kvpair48.Key = "com.evteto.rbd.exportBundleIso.fullFormat";
                 kvpair48.Value = "Exports bundle to Iso file";
                 KeyValue kvpair49 = new KeyValue();
-                kvpair49.Key = "com.evteto.rbd.exportBundleZip.fullFormat";
+                kvpair49.Key = "com.evteto.rbd.exportBundleZip.category";
                 kvpair49.Value = "info";
                 KeyValue kvpair50 = new KeyValue();
                 kvpair50.Key = "com.evteto.rbd.exportBundleZip.label";
@@ -678,11 +682,13 @@ namespace EvteTo.net.RBDAutomation
             // made.
             if (_at != null && _at > _workingSet.RuleList.Length)
             {
+                taskInfo.Task.SetState(TaskInfo.State.error, null, null);
                 throw new IndexOutOfRangeException("Position value is invalid for the given DeployRuleSet");
             }
             RbdApi.RuleSetRuleSetSpec _spec = _workingSet.Spec;
             List<RbdApi.ManagedObjectReference> rules = new List<RbdApi.ManagedObjectReference>();
-            RbdApi.ManagedObjectReference[] _rm = new RbdApi.ManagedObjectReference[_rule.Length];
+            // With no rules given (activation by position), nothing is added and the working set is activated as it is.
+            RbdApi.ManagedObjectReference[] _rm = new RbdApi.ManagedObjectReference[_rule == null ? 0 : _rule.Length];
             taskInfo.Task.UpdateProgress(20);
             for (int i = 0; i < _rm.Length; i++)
             {
@@ -806,27 +812,44 @@ namespace EvteTo.net.RBDAutomation
                         // integer division. With progress at 10 and 3 rules, each step is 23 and
                         // the task ends at 79.
                         int step = (80 - progress) / _rule.Length;
-                        foreach (DeployRuleWrapper drw in _rule)
+                        try
                         {
-                            DeployRule rule = drw.Resolve(this);
-                            // Rules are destroyed before the working set is updated. If the update
-                            // fails afterwards, the destroyed rules are already gone on the
-                            // server.
-                            ws.DestroyRule(rule.moref);
-                            progress += step;
-                            taskInfo.Task.UpdateProgress(progress);
+                            foreach (DeployRuleWrapper drw in _rule)
+                            {
+                                DeployRule rule = drw.Resolve(this);
+                                // Rules are destroyed before the working set is updated. If the update
+                                // fails afterwards, the destroyed rules are already gone on the
+                                // server.
+                                ws.DestroyRule(rule.moref);
+                                progress += step;
+                                taskInfo.Task.UpdateProgress(progress);
+                            }
+                        }
+                        catch (Exception)
+                        {
+                            taskInfo.Task.SetState(TaskInfo.State.error, null, null);
+                            throw;
                         }
                     }
                 }
                 else if (_at != -1)
                 {
-                    if (_delete)
+                    try
                     {
-                        // The moref is read by index before RemoveAt shifts the list. _at is
-                        // zero-based, and an out-of-range value throws from the list.
-                        ws.DestroyRule(rules[_at]);
+                        if (_delete)
+                        {
+                            // The moref is read by index before RemoveAt shifts the list. _at is
+                            // zero-based, and an out-of-range value throws from the list, with the
+                            // task marked as an error.
+                            ws.DestroyRule(rules[_at]);
+                        }
+                        rules.RemoveAt(_at);
                     }
-                    rules.RemoveAt(_at);
+                    catch (Exception)
+                    {
+                        taskInfo.Task.SetState(TaskInfo.State.error, null, null);
+                        throw;
+                    }
                     progress += 20;
                     taskInfo.Task.UpdateProgress(progress);
                 }

@@ -52,6 +52,7 @@ namespace EvteTo.net.RBDAutomation.Types
             _spec = null;
             _metadata = null;
             _itemList = null;
+            _editable = null;
          }
       }
 
@@ -144,16 +145,18 @@ namespace EvteTo.net.RBDAutomation.Types
             {
                if (_itemList == null)
                {
-                  _itemList = new Object[Spec.itemList.Length];
-                  for (int i = 0; i < _itemList.Length; i++)
+                  // Kept only once every item has converted, so a failed conversion is tried again on the next read.
+                  object[] itemList = new Object[Spec.itemList.Length];
+                  for (int i = 0; i < itemList.Length; i++)
                      try
                      {
-                        _itemList[i] = RbdHelper.ConvertToVIObject(_rbdClient, Spec.itemList[i]);
+                        itemList[i] = RbdHelper.ConvertToVIObject(_rbdClient, Spec.itemList[i]);
                      }
                      catch (Exception e)
                      {
                         throw new DeployAutomationError(String.Format("Failed to convert ItemList to VI Object: {0}", e));
                      }
+                  _itemList = itemList;
                }
                return _itemList;
             }
@@ -173,7 +176,7 @@ namespace EvteTo.net.RBDAutomation.Types
                if (Spec.patternList == null || PatternList.Length == 0) return String.Empty;
                sb.AppendFormat("{0}={1}", Spec.patternList[0].attribute, Spec.patternList[0].pattern);
                for (int i = 1; i < Spec.patternList.Length; i++)
-                  sb.AppendFormat(",{0}={1} ", Spec.patternList[i].attribute, Spec.patternList[i].pattern);
+                  sb.AppendFormat(",{0}={1}", Spec.patternList[i].attribute, Spec.patternList[i].pattern);
             }
             catch (Exception e)
             {

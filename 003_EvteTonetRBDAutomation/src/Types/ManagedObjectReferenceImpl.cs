@@ -174,8 +174,10 @@ namespace EvteTo.net.RBDAutomation.Types
 
 
          i = 0;
-         string address = "" + numbers[0] + "." + numbers[1] + "."
-              + numbers[2] + "." + (numbers[3] + index);
+         // The index is added to the whole address, so it carries past the last octet (10.0.0.250 + 10 = 10.0.1.4).
+         uint next = (uint)((numbers[0] << 24) | (numbers[1] << 16) | (numbers[2] << 8) | numbers[3]) + (uint)index;
+         string address = "" + (next >> 24) + "." + ((next >> 16) & 255) + "."
+              + ((next >> 8) & 255) + "." + (next & 255);
          return address;
       }
 

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 
 namespace EvteTo.net.RBDAutomation.Utility
@@ -12,10 +14,8 @@ namespace EvteTo.net.RBDAutomation.Utility
             BinaryFormatter binaryFormatter
                = new BinaryFormatter();
             binaryFormatter.Serialize(memStream, _Object);
-            memStream.Position = 0;
-
-            StreamReader sr = new StreamReader(memStream);
-            String object_string = sr.ReadToEnd();
+            // The bytes are not text, so they are given as Base64, which keeps every byte.
+            String object_string = Convert.ToBase64String(memStream.ToArray());
             return object_string;
 
         }
@@ -38,13 +38,12 @@ namespace EvteTo.net.RBDAutomation.Utility
 
 
                 //write the byte array to the file
-                System.IO.FileStream fileStream = new System.IO.FileStream(_FileName,
-                   System.IO.FileMode.Create, System.IO.FileAccess.Write);
-                fileStream.Write(_ByteArray, 0, _ByteArray.Length);
+                using (System.IO.FileStream fileStream = new System.IO.FileStream(_FileName,
+                   System.IO.FileMode.Create, System.IO.FileAccess.Write))
+                    fileStream.Write(_ByteArray, 0, _ByteArray.Length);
 
 
 
-                fileStream.Close();
                 _FileStream.Close();
                 _FileStream.Dispose();
                 _FileStream = null;
@@ -70,21 +69,19 @@ namespace EvteTo.net.RBDAutomation.Utility
 
                 // Open file for reading
 
-                System.IO.FileStream _FileStream = new System.IO.FileStream(_FileName, System.IO.FileMode.Open, System.IO.FileAccess.Read);
-                var _BinaryReader = new System.IO.BinaryReader(_FileStream);
+                byte[] _ByteArray;
+                using (System.IO.FileStream _FileStream = new System.IO.FileStream(_FileName, System.IO.FileMode.Open, System.IO.FileAccess.Read))
+                using (var _BinaryReader = new System.IO.BinaryReader(_FileStream))
+                {
+                    // Determine length of file
+                    long _TotalBytes = new System.IO.FileInfo(_FileName).Length;
 
-                // Determine length of file
-                long _TotalBytes = new System.IO.FileInfo(_FileName).Length;
 
 
 
-
-                //read byte array
-                var _ByteArray = _BinaryReader.ReadBytes((int)_TotalBytes);
-                _FileStream.Close();
-                _FileStream.Dispose();
-                _FileStream = null;
-                _BinaryReader.Close();
+                    //read byte array
+                    _ByteArray = _BinaryReader.ReadBytes((int)_TotalBytes);
+                }
 
 
 
@@ -93,6 +90,7 @@ namespace EvteTo.net.RBDAutomation.Utility
 
                 BinaryFormatter binaryFormatter
                    = new BinaryFormatter();
+                binaryFormatter.Binder = new SavedTypesBinder();
                 memStream.Position = 0;
 
                 object obj = (object)binaryFormatter.Deserialize(memStream);
@@ -110,5 +108,34 @@ namespace EvteTo.net.RBDAutomation.Utility
             return null;
         }
 
+        /// <summary>
+        /// Lets a file bring back only what the saved test results and answer templates are made of: the types of
+        /// this library's Types namespace and of the deploy server's messages, in generic lists and dictionaries.
+        /// Any other type in the file stops the read.
+        /// </summary>
+        private sealed class SavedTypesBinder : SerializationBinder
+        {
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                Type type = Type.GetType(typeName + ", " + assemblyName, false);
+                if (type == null || !Allowed(type))
+                    throw new SerializationException("The file holds a type that is not read back: " + typeName);
+                return type;
+            }
+
+            private static bool Allowed(Type type)
+            {
+                if (type.IsArray)
+                    return Allowed(type.GetElementType());
+                if (type.IsGenericType && !Array.TrueForAll(type.GetGenericArguments(), Allowed))
+                    return false;
+                if (type.IsGenericType && Array.IndexOf(new Type[] { typeof(Dictionary<,>), typeof(List<>), typeof(KeyValuePair<,>) }, type.GetGenericTypeDefinition()) >= 0)
+                    return true;
+                // The comparer that a Dictionary keeps with it, e.g. GenericEqualityComparer<string>.
+                if (type.Assembly == typeof(object).Assembly && type.BaseType != null && type.BaseType.IsGenericType && type.BaseType.GetGenericTypeDefinition() == typeof(EqualityComparer<>))
+                    return true;
+                return type.IsPrimitive || type == typeof(string) || type.Namespace == "EvteTo.net.RBDAutomation.Types" || type.Namespace == "EvteTo.net.ImageBuilder.Rbd";
+            }
+        }
     }
 }
