@@ -103,6 +103,13 @@ namespace Tests
          Assert.True(Support.Find<CheckBox>(defaults).Checked);
          Assert.Equal(PageValidationResult.OK, defaults.ValidateData());
          Assert.Empty(optional.parameters);
+         defaults.OnActivate();
+         Support.Find<CheckBox>(defaults).Checked = false;
+         ip = Support.FindAll<IPAddressEdit>(defaults).ToArray();
+         ip[0].AddressString = "10.0.0.9";
+         ip[1].AddressString = "255.255.255.0";
+         Assert.Equal(PageValidationResult.OK, defaults.ValidateData());
+         Assert.Equal(new[] { "10.0.0.9", "255.255.255.0" }, new[] { optional.parameters["address"].value.getNext(0), optional.parameters["subnetmask"].value.getNext(0) });
       }
 
       [Fact]
@@ -115,6 +122,17 @@ namespace Tests
          Support.Find<matb>(page).Mac = "00:50:56:00:00:07";
          Assert.Equal(PageValidationResult.Allow, page.ValidateData());
          Assert.Equal("00:50:56:00:00:07", path.parameters["mac"].value.getNext(0));
+
+         ProfilePath optional = new ProfilePath("MacAddressPolicy", "network.hostPortGroup[\"Storage\"].mac", false, new ProfileParameter("mac", new ProfileParameterValueMacRange("")));
+         TocMacParameter defaults = new TocMacParameter(new FormAddRules(), optional);
+         defaults.OnActivate();
+         Assert.Equal(PageValidationResult.Allow, defaults.ValidateData());
+         Assert.Empty(optional.parameters);
+         defaults.OnActivate();
+         Support.Find<CheckBox>(defaults).Checked = false;
+         Support.Find<matb>(defaults).Mac = "00:50:56:00:00:08";
+         Assert.Equal(PageValidationResult.Allow, defaults.ValidateData());
+         Assert.Equal("00:50:56:00:00:08", optional.parameters["mac"].value.getNext(0));
       }
    }
 }

@@ -25,6 +25,9 @@ namespace Tests
             Assert.Equal("vc1", run.VCenter.InstanceName);
             Assert.NotNull(Globals.imageBuilder);
             Assert.Single(run.App.HostMenuItems);
+            run.Service.ChangeHost(Support.Host(run.Service, "host-21"), h => h.ConfigUnset = true);
+            run.VCenter.refresh();
+            Support.WaitFor(() => run.VCenter.hosts.Count == 2);
          }
       }
 
@@ -100,6 +103,9 @@ namespace Tests
             run.View.RefreshRules();
             Assert.Equal(new[] { "active vc1 Yes ", "idle vc1 No vendor=Example Systems" },
                run.View.lvRules.Items.Cast<ListViewItem>().Select(i => string.Join(" ", i.SubItems.Cast<ListViewItem.ListViewSubItem>().Take(4).Select(s => s.Text))).OrderBy(s => s));
+            run.VCenter.clearVMOMIData();
+            run.VCenter.refresh();
+            Assert.Equal(2, run.VCenter.deployRules.Count);
          }
       }
 
@@ -159,6 +165,9 @@ namespace Tests
             grid.Columns.Add(column);
             column.Image = new System.Drawing.Bitmap(16, 12);
             Assert.Equal(16, column.DefaultCellStyle.Padding.Left);
+            column.Image = null;
+            Assert.Equal(0, column.DefaultCellStyle.Padding.Left);
+            column.Image = new System.Drawing.Bitmap(16, 12);
          }
          Assert.Same(column.Image, ((autodeploy.Controls.GridView.GridViewExImageColumn)column.Clone()).Image);
       }

@@ -154,8 +154,12 @@ namespace autodeploy
             VIAutomation viPXE = new VIAutomation(VIApplication, Service, serviceInstanceContent, srv, srvExtension);
             rdbClient = RbdClientManager.GetRbdClient(viPXE, Settings.cfgDir); 
             // The configuration info is fetched on a pool thread so connecting does not wait on
-            // it.
-            ThreadPool.QueueUserWorkItem(delegate(object state) { rdbClient.configurationManager.getInfo(); Globals.log.InfoFormat("vCenter:{0} Get RBD Configuration Manager ", InstanceName); });
+            // it; a failure there is logged.
+            ThreadPool.QueueUserWorkItem(delegate(object state)
+            {
+               try { rdbClient.configurationManager.getInfo(); Globals.log.InfoFormat("vCenter:{0} Get RBD Configuration Manager ", InstanceName); }
+               catch (Exception ex) { Globals.LogException(ex); }
+            });
             // When no config directory is set, fileName stays null and loading then finds no file
             // and starts with an empty set.
             if (Settings.cfgDir != null)
@@ -336,54 +340,59 @@ namespace autodeploy
                                                 // and this loop must keep waiting for updates.
                                                 ThreadPool.QueueUserWorkItem(delegate(object o) 
                                                 {
-                                                   HostSystem hs = ((PropertyCollector.ObjectUpdate)o).Obj as HostSystem;
-                                                   pxeHostSystem newHost = null;
-                                                   // Hosts are matched by type name and Suid, not by
-                                                   // reference, since the update carries a different
-                                                   // object instance than the one stored in the list.
-                                                   lock (lockedHostList)
+                                                   try
                                                    {
-                                                      foreach (pxeHostSystem refHost in hosts)
-                                                         if (refHost.WsdlTypeName == hs.WsdlTypeName && refHost.Suid == hs.Suid)
-                                                         {
-                                                            newHost = refHost;
-                                                            break;
-                                                         }
-                                                   }
-                                                   if (newHost == null)
-                                                   {
-                                                      
-                                                      // A newly entering host may not report its
-                                                      // configuration yet, so this polls every three
-                                                      // seconds until it does; a host that never reports
-                                                      // keeps this pool thread busy indefinitely.
-                                                      Vmomi.Host.ConfigInfo hci = hs.GetConfig();
-                                                      while (hci == null)
+                                                      HostSystem hs = ((PropertyCollector.ObjectUpdate)o).Obj as HostSystem;
+                                                      pxeHostSystem newHost = null;
+                                                      // Hosts are matched by type name and Suid, not by
+                                                      // reference, since the update carries a different
+                                                      // object instance than the one stored in the list.
+                                                      lock (lockedHostList)
                                                       {
-                                                         Thread.Sleep(3000);
-                                                         hci = hs.GetConfig();
-                                                      }
-                                                      // Only the presence of the PXEBootEnabled option is
-                                                      // checked here, not its value; AddChildHosts
-                                                      // additionally requires the value to be 1.
-                                                      foreach (OptionValue ov in hci.Option)
-                                                      {
-                                                         if (ov.Key == "UserVars.PXEBootEnabled")
-                                                         {
-                                                            newHost = new pxeHostSystem(hs, rdbClient);
-                                                            lock (lockedHostList)
+                                                         foreach (pxeHostSystem refHost in hosts)
+                                                            if (refHost.WsdlTypeName == hs.WsdlTypeName && refHost.Suid == hs.Suid)
                                                             {
-                                                               _hosts.Add(newHost);
+                                                               newHost = refHost;
+                                                               break;
                                                             }
-                                                            Globals.log.InfoFormat("vCenter {0} :  Host {1} added by property collector", InstanceName, newHost.GetName());
-                                                            // The host is added to the list before pvMain is
-                                                            // told, so the view can find it in hosts when it
-                                                            // reacts.
-                                                            pvMain.addHost(newHost);
-                                                            break;
+                                                      }
+                                                      if (newHost == null)
+                                                      {
+                                                      
+                                                         // A newly entering host may not report its
+                                                         // configuration yet, so this polls every three
+                                                         // seconds until it does; a host that never reports
+                                                         // keeps this pool thread busy indefinitely.
+                                                         Vmomi.Host.ConfigInfo hci = hs.GetConfig();
+                                                         while (hci == null)
+                                                         {
+                                                            Thread.Sleep(3000);
+                                                            hci = hs.GetConfig();
+                                                         }
+                                                         // Only the presence of the PXEBootEnabled option is
+                                                         // checked here, not its value; AddChildHosts
+                                                         // additionally requires the value to be 1.
+                                                         foreach (OptionValue ov in hci.Option)
+                                                         {
+                                                            if (ov.Key == "UserVars.PXEBootEnabled")
+                                                            {
+                                                               newHost = new pxeHostSystem(hs, rdbClient);
+                                                               lock (lockedHostList)
+                                                               {
+                                                                  _hosts.Add(newHost);
+                                                               }
+                                                               Globals.log.InfoFormat("vCenter {0} :  Host {1} added by property collector", InstanceName, newHost.GetName());
+                                                               // The host is added to the list before pvMain is
+                                                               // told, so the view can find it in hosts when it
+                                                               // reacts.
+                                                               pvMain.addHost(newHost);
+                                                               break;
+                                                            }
                                                          }
                                                       }
                                                    }
+                                                   // A failed server call is logged; it must not end the process from this pool thread.
+                                                   catch (Exception ex) { Globals.LogException(ex); }
                                                 }, oua[ii]);
                                              }
                                           }
@@ -403,16 +412,19 @@ namespace autodeploy
                                  HostSystem hs = oua[ii].Obj as HostSystem;
                                  // The removal breaks right after Remove, which keeps the foreach
                                  // from continuing over the changed list.
-                                 foreach (pxeHostSystem refHost in hosts)
+                                 lock (lockedHostList)
                                  {
-                                    if (refHost.WsdlTypeName == hs.WsdlTypeName && refHost.Suid == hs.Suid)
+                                    foreach (pxeHostSystem refHost in hosts)
                                     {
-                                       Globals.log.InfoFormat("vCenter {0} : Host {1} removed by property collector", InstanceName, refHost.Suid);
-                                       hosts.Remove(refHost);
-                                       pvMain.removeHost(refHost);
-                                       break;
-                                    }
+                                       if (refHost.WsdlTypeName == hs.WsdlTypeName && refHost.Suid == hs.Suid)
+                                       {
+                                          Globals.log.InfoFormat("vCenter {0} : Host {1} removed by property collector", InstanceName, refHost.Suid);
+                                          hosts.Remove(refHost);
+                                          pvMain.removeHost(refHost);
+                                          break;
+                                       }
 
+                                    }
                                  }
                               }
                               break;
@@ -630,7 +642,12 @@ namespace autodeploy
                foreach (PropertyCollector.ObjectContent hostObjContent in oca)
                {
                   HostSystem hostSys = (HostSystem)hostObjContent.Obj;
-                  OptionValueArray returnVal = hostSys.GetConfig().Option;
+                  Vmomi.Host.ConfigInfo config = hostSys.GetConfig();
+                  // A host that reports no configuration (e.g. disconnected) is passed over, and the
+                  // others still load.
+                  if (config == null)
+                     continue;
+                  OptionValueArray returnVal = config.Option;
 
                   foreach (OptionValue p in returnVal)
                   {
@@ -663,7 +680,7 @@ namespace autodeploy
          }
          finally
          {
-            Globals.log.InfoFormat("vCenter:{0} Loaded {1} hosts", InstanceName, hosts.Count);
+            Globals.log.InfoFormat("vCenter:{0} Loaded {1} hosts", InstanceName, _hosts == null ? 0 : _hosts.Count);
             loadingHosts = false;
          }
       }

@@ -121,6 +121,8 @@ namespace Vmomi
       /// <summary>Every wake-on-LAN request this host was asked to send, in order.</summary>
       public readonly List<WakeOnLanConfig> WakeOnLanSent = new List<WakeOnLanConfig>();
       public readonly ConfigManager ConfigManager;
+      /// <summary>True for a host that reports no configuration yet: GetConfig gives null.</summary>
+      public bool ConfigUnset;
 
       public HostSystem(Service service, string id, string name)
          : base(service, "HostSystem", id, name)
@@ -131,7 +133,7 @@ namespace Vmomi
       public ConfigInfo GetConfig()
       {
          lock (Service.Sync)
-            return new ConfigInfo { Option = Options.CopyAs<OptionValueArray>(), Network = new NetworkInfo { Pnic = Nics.CopyAs<PhysicalNicArray>() } };
+            return ConfigUnset ? null : new ConfigInfo { Option = Options.CopyAs<OptionValueArray>(), Network = new NetworkInfo { Pnic = Nics.CopyAs<PhysicalNicArray>() } };
       }
 
       public RuntimeInfo GetRuntime()

@@ -50,11 +50,12 @@ namespace autodeploy.Controls.GridView
             set
             {
                 // The left padding is set to the image width, e.g. a 16x16 icon gives 16 px on the
-                // left. The other sides are kept from the inherited style.
+                // left, and none once the image is removed (null). The other sides are kept from the
+                // inherited style.
                 if (Image != value)
                 {
                     this.imageValue = value;
-                    this.imageSize = value.Size;
+                    this.imageSize = value == null ? Size.Empty : value.Size;
                     // Without an inherited style, the size is stored but the padding stays
                     // unchanged.
                     if (this.InheritedStyle != null)

@@ -221,13 +221,14 @@ namespace autodeploy.Wizard.AddProfileTemplate
          {
             
             this._lblName.Text = profilePath.getHostPortGroup();
-            // Expects "subnetmask" and "address" entries of these value types. A missing entry or
-            // a wrong type throws, and the catch below leaves the page only partly filled.
-            ProfileParameterValueIpMask pam = profilePath.parameters["subnetmask"].value as ProfileParameterValueIpMask;
+            // Expects "subnetmask" and "address" entries of these value types. A missing entry (the
+            // default was chosen before) or a wrong type is shown as an empty value.
+            ProfileParameter parameter;
+            ProfileParameterValueIpMask pam = (profilePath.parameters.TryGetValue("subnetmask", out parameter) ? parameter.value as ProfileParameterValueIpMask : null) ?? new ProfileParameterValueIpMask(String.Empty);
             if (pam.mask != String.Empty)
                this._ipMask.AddressString = pam.mask;
 
-            ProfileParameterValueIpRange par = profilePath.parameters["address"].value as ProfileParameterValueIpRange;
+            ProfileParameterValueIpRange par = (profilePath.parameters.TryGetValue("address", out parameter) ? parameter.value as ProfileParameterValueIpRange : null) ?? new ProfileParameterValueIpRange();
             if (par.startingAddress != String.Empty)
             {
                this._ipStartingAddress.AddressString = par.startingAddress;
@@ -292,9 +293,10 @@ namespace autodeploy.Wizard.AddProfileTemplate
          }
          else
          {
-            // Values are written only after both the address and the mask pass.
-            profilePath.parameters["address"].value = new ProfileParameterValueIpRange(this._ipStartingAddress.AddressString);
-            profilePath.parameters["subnetmask"].value = new ProfileParameterValueIpMask(this._ipMask.AddressString);
+            // Values are written only after both the address and the mask pass, again as entries when
+            // the default had removed them.
+            profilePath.parameters["address"] = new ProfileParameter("address", new ProfileParameterValueIpRange(this._ipStartingAddress.AddressString));
+            profilePath.parameters["subnetmask"] = new ProfileParameter("subnetmask", new ProfileParameterValueIpMask(this._ipMask.AddressString));
          }
          return PageValidationResult.OK;
       }

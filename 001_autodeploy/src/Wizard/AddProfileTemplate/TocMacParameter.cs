@@ -41,7 +41,9 @@ namespace autodeploy.Wizard.AddProfileTemplate
           {
               _lblName.Text = profilePath.getHostPortGroup();
 
-              EvteTo.net.RBDAutomation.Types.ProfileParameterValueMacRange ppvMacRange = profilePath.parameters["mac"].value as EvteTo.net.RBDAutomation.Types.ProfileParameterValueMacRange;
+              // A missing entry (the default was chosen before) or a wrong type is shown as an empty address.
+              EvteTo.net.RBDAutomation.Types.ProfileParameter mac;
+              EvteTo.net.RBDAutomation.Types.ProfileParameterValueMacRange ppvMacRange = (profilePath.parameters.TryGetValue("mac", out mac) ? mac.value as EvteTo.net.RBDAutomation.Types.ProfileParameterValueMacRange : null) ?? new EvteTo.net.RBDAutomation.Types.ProfileParameterValueMacRange(string.Empty);
               // An empty starting address means no value is stored yet, so the control keeps its
               // designer default.
               if (ppvMacRange.startingMacAddress != string.Empty)
@@ -98,8 +100,8 @@ namespace autodeploy.Wizard.AddProfileTemplate
          else if (_macStarting.Mac != "00:50:56:00:00:00")
          {
             // Any address other than the designer's initial value counts as user input and is
-            // stored as the start of the range.
-            profilePath.parameters["mac"].value = new EvteTo.net.RBDAutomation.Types.ProfileParameterValueMacRange(_macStarting.Mac);
+            // stored as the start of the range, again as an entry when the default had removed it.
+            profilePath.parameters["mac"] = new EvteTo.net.RBDAutomation.Types.ProfileParameter("mac", new EvteTo.net.RBDAutomation.Types.ProfileParameterValueMacRange(_macStarting.Mac));
             return VpxClientCommon.WizardFramework.PageValidationResult.Allow;
          }
          else if (_macStarting.Mac == "00:50:56:00:00:00")

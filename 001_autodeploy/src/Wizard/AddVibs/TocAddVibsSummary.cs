@@ -74,9 +74,7 @@ namespace autodeploy.Wizard.AddVibs
          }
          if ( requiredSoftwarePackage!=null )
          {
-            // There is no space after \b here, so the RTF parser reads the control word as
-            // "\bSoftware" instead of "\b".
-            rtf.Append( @"\bSoftware Packages to Include:\b0 \par " );
+            rtf.Append( @"\b Software Packages to Include:\b0 \par " );
             foreach ( SoftwarePackage package in requiredSoftwarePackage )
             {
                // Names in this list are padded to 20 characters, not 30, so its columns do not
