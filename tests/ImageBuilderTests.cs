@@ -159,7 +159,8 @@ namespace Tests
          for (int i = 0; i < 50 && !File.Exists(Path.Combine(dir, "b.zip")); i++) Thread.Sleep(100);
          Assert.True(File.Exists(Path.Combine(dir, "b.zip")));
          ImageProfile broken = new ImageProfile(standard) { VibList = new[] { Package("monitor-tools") } };
-         Assert.Throws<DepotSaveDiskIOError>(() => builder.BundleExport(service.ServerUuid, broken, Path.Combine(dir, "c.zip"), false, false, false));
+         DepotSaveDiskIOError error = Assert.Throws<DepotSaveDiskIOError>(() => builder.BundleExport(service.ServerUuid, broken, Path.Combine(dir, "c.zip"), false, false, false));
+         Assert.Contains("fails validation", error.Message);
          Assert.Equal(TaskInfo.State.error, LastTask().State_);
       }
    }

@@ -175,10 +175,11 @@ namespace EvteTo.net.ImageBuilder
         /// <returns>A list of all the depots.</returns>
         public List<EvteTo.net.ImageBuilder.Types.SoftwareDepot> ConnectDepot(string Guid, string[] urls)
         {
-            Busy = true;
-
             // Create a Task to track the progress of the ImageFactory call
             Vmomi.TaskInfo taskInfo = createTaskInfo(Guid, com_evteto_rbd_connectDepot);
+
+            // Set once the task is made, so that a failure to make it leaves Busy as it was.
+            Busy = true;
 
             try
             {
@@ -332,6 +333,8 @@ namespace EvteTo.net.ImageBuilder
                 // or bundle still being generated does not match what this path does.
                 if (ValidateRes.GetLength(0) > 0)
                 {
+                    taskInfo.Task.SetState(TaskInfo.State.error, null, null);
+                    taskInfo = null;
                     throw new EvteTo.net.ImageBuilder.Types.EsxImageProfileValidationError("The image profile fails validation.  The ISO / Offline Bundle will still be generated but may contain errors and may not boot or be functional.  Errors:", ValidateRes);
                 }
 
@@ -355,8 +358,9 @@ namespace EvteTo.net.ImageBuilder
             catch (Exception e)
             {
                 // Any failure in the block, validation included, reaches the caller as
-                // DepotSaveDiskIOError.
-                taskInfo.Task.SetState(TaskInfo.State.error, null, null);
+                // DepotSaveDiskIOError. A failed validation has already marked the task.
+                if (taskInfo != null)
+                    taskInfo.Task.SetState(TaskInfo.State.error, null, null);
                 taskInfo = null;
                 throw new EvteTo.net.ImageBuilder.Types.DepotSaveDiskIOError(e.Message);
             }
