@@ -699,6 +699,7 @@ namespace EvteTo.net.RBDAutomation
                 }
                 catch (Exception ex)
                 {
+                    taskInfo.Task.SetState(TaskInfo.State.error, null, null);
                     throw new DeployAutomationError(ex);
                 }
             }
