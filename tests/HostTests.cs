@@ -16,7 +16,7 @@ namespace Tests
    {
       static void ActivateRuleWithHostProfile(PluginRun run)
       {
-         RbdClient client = run.VCenter.rdbClient;
+         RbdClient client = run.VCenter.rbdClient;
          DeployRule rule = client.NewDeployRule("rack", Support.ImageProfile("std"), null, Support.HostProfile(run.Service, 0), Support.Pattern("oemstring", "rack-a"));
          client.ActivateDeployRule(new DeployRuleWrapper[] { rule });
       }

@@ -95,7 +95,7 @@ namespace Tests
       {
          using (PluginRun run = new PluginRun())
          {
-            RbdClient client = run.VCenter.rdbClient;
+            RbdClient client = run.VCenter.rbdClient;
             DeployRule active = client.NewDeployRule("active", Support.ImageProfile("std"), null, null, null);
             client.NewDeployRule("idle", Support.ImageProfile("std"), null, null, Support.Pattern("vendor", "Example Systems"));
             client.ActivateDeployRule(new DeployRuleWrapper[] { active });

@@ -76,7 +76,7 @@ namespace Tests
       {
          using (PluginRun run = WithDepot())
          {
-            RbdClient client = run.VCenter.rdbClient;
+            RbdClient client = run.VCenter.rbdClient;
             client.NewDeployRule("lab", Support.ImageProfile("std"), null, null, Support.Pattern("oemstring", "rack-a"));
             run.VCenter.refreshDeployRules();
             run.View.ShowDialog = Support.Drive<FormAddRules>(w =>
@@ -120,7 +120,7 @@ namespace Tests
       {
          using (PluginRun run = new PluginRun())
          {
-            run.VCenter.rdbClient.NewDeployRule("r", Support.ImageProfile("std"), null, null, null);
+            run.VCenter.rbdClient.NewDeployRule("r", Support.ImageProfile("std"), null, null, null);
             run.VCenter.refreshDeployRules();
             Func<string> active = () => run.VCenter.deployRules.Single().active + " " + run.View.lvRules.Items[0].SubItems[2].Text;
             run.View.ActivateRule(run.VCenter.deployRules.Single());

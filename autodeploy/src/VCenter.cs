@@ -52,14 +52,14 @@ namespace autodeploy
       public Dictionary<string, HostProfileAnswerTemplate> hostProfileAnswerTemplates;
 
       private string hostName;
-      public RbdClient rdbClient { get; set; }
+      public RbdClient rbdClient { get; set; }
       Vmomi.Core.PropertyCollector propertyCollector;
       Vmomi.Core.PropertyCollector.FilterSpec pfspec;
 
       Extension srvExtension;
       public String InstanceName
       {
-         get { return (rdbClient.InstanceName); }
+         get { return (rbdClient.InstanceName); }
       }
       public String GUID
       {
@@ -152,12 +152,12 @@ namespace autodeploy
             propertyCollector = createPropertyCollector(out pfspec);
 
             VIAutomation viPXE = new VIAutomation(VIApplication, Service, serviceInstanceContent, srv, srvExtension);
-            rdbClient = RbdClientManager.GetRbdClient(viPXE, Settings.cfgDir); 
+            rbdClient = RbdClientManager.GetRbdClient(viPXE, Settings.cfgDir); 
             // The configuration info is fetched on a pool thread so connecting does not wait on
             // it; a failure there is logged.
             ThreadPool.QueueUserWorkItem(delegate(object state)
             {
-               try { rdbClient.configurationManager.getInfo(); Globals.log.InfoFormat("vCenter:{0} Get RBD Configuration Manager ", InstanceName); }
+               try { rbdClient.configurationManager.getInfo(); Globals.log.InfoFormat("vCenter:{0} Get RBD Configuration Manager ", InstanceName); }
                catch (Exception ex) { Globals.LogException(ex); }
             });
             // When no config directory is set, fileName stays null and loading then finds no file
@@ -376,7 +376,7 @@ namespace autodeploy
                                                          {
                                                             if (ov.Key == "UserVars.PXEBootEnabled")
                                                             {
-                                                               newHost = new pxeHostSystem(hs, rdbClient);
+                                                               newHost = new pxeHostSystem(hs, rbdClient);
                                                                lock (lockedHostList)
                                                                {
                                                                   _hosts.Add(newHost);
@@ -514,10 +514,10 @@ namespace autodeploy
          List<DeployRule> _deployRules = new List<DeployRule>();
          List<DeployRuleSet> _deployRuleSetArray = new List<DeployRuleSet>();
 
-         _deployRuleSetArray.Add(rdbClient.GetLiveRuleSet());
+         _deployRuleSetArray.Add(rbdClient.GetLiveRuleSet());
 
 
-         _deployRules.AddRange(rdbClient.GetDeployRule(null));
+         _deployRules.AddRange(rbdClient.GetDeployRule(null));
 
          for (int i = 0; i < _deployRuleSetArray.Count; i++)
             for (int j = 0; j < _deployRuleSetArray[i].RuleList.Length; j++)
@@ -577,7 +577,7 @@ namespace autodeploy
          try
          {
             Globals.log.InfoFormat("VCenter {0} disconnected", InstanceName);
-            RbdClientManager.DisposeRbdClient(rdbClient);
+            RbdClientManager.DisposeRbdClient(rbdClient);
          }
          catch (Exception err)
          {
@@ -631,7 +631,7 @@ namespace autodeploy
          try
          {
             loadingHosts = true;
-            if (serviceInstanceContent != null && rdbClient != null)
+            if (serviceInstanceContent != null && rbdClient != null)
             {
 
                // The list is replaced, not cleared, so a reader holding the old list keeps a
@@ -655,7 +655,7 @@ namespace autodeploy
                      {
                         ThreadPool.QueueUserWorkItem(delegate(object o) 
                         {
-                           pxeHostSystem newHost = new pxeHostSystem((HostSystem)o, rdbClient);
+                           pxeHostSystem newHost = new pxeHostSystem((HostSystem)o, rbdClient);
                            lock (lockedHostList)
                            {
                               _hosts.Add(newHost);

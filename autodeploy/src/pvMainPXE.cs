@@ -127,7 +127,7 @@ namespace autodeploy
       static VCenter Server(DeployRule rule)
       {
          foreach (VCenter vc in Globals.vCenter.Values)
-            if (vc.rdbClient == rule.rbdClient)
+            if (vc.rbdClient == rule.rbdClient)
                return vc;
          throw new DeployAutomationError("No server for the rule " + rule.Name);
       }
@@ -233,7 +233,7 @@ namespace autodeploy
       {
          Run(delegate
          {
-            RbdClient client = Server(host).rdbClient;
+            RbdClient client = Server(host).rbdClient;
             host.testResult = client.TestDeployRuleSetCompliance(host.hostSystem);
             client.saveTestResult(host);
             refreshHost(host);
@@ -249,7 +249,7 @@ namespace autodeploy
          {
             if (host.testResult == null)
                throw new DeployAutomationError("Test the compliance of " + host.GetName() + " before repairing it");
-            Server(host).rdbClient.RepairDeployRuleSetCompliance(host.testResult);
+            Server(host).rbdClient.RepairDeployRuleSetCompliance(host.testResult);
             TestCompliance(host);
          });
       }
@@ -268,7 +268,7 @@ namespace autodeploy
             if (vc.hostProfileAnswerTemplates.TryGetValue(host.Id, out template) && template.profilePaths.Count > 0)
                profile = vc.getHostProfilesList().Find(p => template.profilePaths.TrueForAll(path => p.AnswerPaths.Exists(a => a.PolicyId == path.policyId && a.Path == path.profilePath)));
             if (profile == null)
-               foreach (DeployRule rule in vc.rdbClient.GetVMHostMatchingRules(host.hostSystem))
+               foreach (DeployRule rule in vc.rbdClient.GetVMHostMatchingRules(host.hostSystem))
                   if ((profile = Array.Find(rule.ItemList, item => item is Profile) as Profile) != null)
                      break;
             if (profile == null)
@@ -342,11 +342,11 @@ namespace autodeploy
                folder = folder ?? form.wizardFolder;
                VCenter vc = folder.vCenter;
                if (rule == null)
-                  vc.rdbClient.NewDeployRule(form.RuleName, form.remoteImageProfile, folder.folder, form.hostProfile, form.getPattern());
+                  vc.rbdClient.NewDeployRule(form.RuleName, form.remoteImageProfile, folder.folder, form.hostProfile, form.getPattern());
                else if (edit)
-                  vc.rdbClient.EditDeployRule(rule, form.remoteImageProfile, folder.folder, form.hostProfile, form.getPattern());
+                  vc.rbdClient.EditDeployRule(rule, form.remoteImageProfile, folder.folder, form.hostProfile, form.getPattern());
                else
-                  vc.rdbClient.CopyDeployRule(rule, form.RuleName, form.remoteImageProfile, folder.folder, form.hostProfile, form.getPattern());
+                  vc.rbdClient.CopyDeployRule(rule, form.RuleName, form.remoteImageProfile, folder.folder, form.hostProfile, form.getPattern());
                vc.refreshDeployRules();
             }
          });
@@ -373,7 +373,7 @@ namespace autodeploy
          Run(delegate
          {
             VCenter vc = Server(rule);
-            action(vc.rdbClient, new DeployRuleWrapper[] { rule });
+            action(vc.rbdClient, new DeployRuleWrapper[] { rule });
             vc.refreshDeployRules();
          });
          RefreshRules();
