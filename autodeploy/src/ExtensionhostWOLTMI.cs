@@ -97,7 +97,7 @@ namespace autodeploy
                         }
                         wakeOnLanArray.Append(wakeOnLan);
 
-                        ((HostSystem)host).SendWakeOnLanPacket(wakeOnLanArray);
+                        hostObj.SendWakeOnLanPacket(wakeOnLanArray);
 
                         return;
                      }

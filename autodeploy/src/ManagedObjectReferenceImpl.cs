@@ -16,11 +16,11 @@ namespace autodeploy
       private string mWsdlTypeName;
       #endregion
 
-      public ManagedObjectReferenceImpl(HostSystem mHost)
+      public ManagedObjectReferenceImpl(HostSystem host)
       {
-          mId          = mHost.Id;
-          mServerUuid  = mHost.Suid;
-          mWsdlTypeName = mHost.WsdlTypeName;
+          mId          = host.Id;
+          mServerUuid  = host.Suid;
+          mWsdlTypeName = host.WsdlTypeName;
       }
 
       public ManagedObjectReferenceImpl()

@@ -132,7 +132,7 @@ namespace autodeploy
             pvMain = _pvMain;
             HostName = new Uri(srv.ServiceUrl).Host;
             serviceInstance = srv.ServiceInstance;
-            Service = Service = ServiceManager.GetService(new Uri(srv.ServiceUrl), srv.UserSession.SessionCookie);
+            Service = ServiceManager.GetService(new Uri(srv.ServiceUrl), srv.UserSession.SessionCookie);
             // Managed objects in the service are keyed by a guid built from server uuid, type name
             // and id.
             guid = ManagedObject.ToGuid(serviceInstance.ServerUuid, serviceInstance.WsdlTypeName, serviceInstance.Id);
@@ -178,7 +178,7 @@ namespace autodeploy
       }
 
       string fileName;
-      #region vcenter_propertie_monitor
+      #region vcenter_property_monitor
 
       public void startVCenterPropMonitor()
       {
@@ -236,30 +236,30 @@ namespace autodeploy
          rp2dc_traversal.SelectSet = new PropertyCollector.SelectionSpec[] { new PropertyCollector.SelectionSpec() };
          rp2dc_traversal.SelectSet[0].Name = "traverseChild";
 
-         // 4. create compute resource to host traversal spec
-         PropertyCollector.TraversalSpec cr2h_traveral = PropertyCollector.TraversalSpec.NewInstance();
-         cr2h_traveral.Path = new PropertyPath(typeof(ComputeResource), "host");
-         cr2h_traveral.Type = typeof(ComputeResource);
+         // create compute resource to host traversal spec
+         PropertyCollector.TraversalSpec cr2h_traversal = PropertyCollector.TraversalSpec.NewInstance();
+         cr2h_traversal.Path = new PropertyPath(typeof(ComputeResource), "host");
+         cr2h_traversal.Type = typeof(ComputeResource);
 
-         // 5. create folder to child traversal spec
-         PropertyCollector.TraversalSpec f2c_traveral = PropertyCollector.TraversalSpec.NewInstance();
-         f2c_traveral.Type = typeof(Folder);
-         f2c_traveral.Name = "traverseChild";
-         f2c_traveral.Path = new PropertyPath(typeof(Folder), "childEntity");
-         f2c_traveral.SelectSet = new PropertyCollector.SelectionSpec[] {
+         // create folder to child traversal spec
+         PropertyCollector.TraversalSpec f2c_traversal = PropertyCollector.TraversalSpec.NewInstance();
+         f2c_traversal.Type = typeof(Folder);
+         f2c_traversal.Name = "traverseChild";
+         f2c_traversal.Path = new PropertyPath(typeof(Folder), "childEntity");
+         f2c_traversal.SelectSet = new PropertyCollector.SelectionSpec[] {
             new PropertyCollector.SelectionSpec(),
             rp2dc_traversal,
-            cr2h_traveral
+            cr2h_traversal
          };
          // The self reference lets the folder traversal recurse into nested folders.
-         f2c_traveral.SelectSet[0].Name = f2c_traveral.Name;
+         f2c_traversal.SelectSet[0].Name = f2c_traversal.Name;
 
-         // 6. create object spec using root folder
+         // create object spec using root folder
          PropertyCollector.ObjectSpec oSpec = PropertyCollector.ObjectSpec.NewInstance();
          oSpec.Obj = serviceInstanceContent.RootFolder;
-         oSpec.SelectSet = new PropertyCollector.SelectionSpec[] { f2c_traveral };
+         oSpec.SelectSet = new PropertyCollector.SelectionSpec[] { f2c_traversal };
 
-         // 7. create a propertyspec that asks to return these properties
+         // create a propertyspec that asks to return these properties
          PropertyCollector.PropertySpec pSpec = PropertyCollector.PropertySpec.NewInstance();
          pSpec.Type = typeof(HostSystem);
          pSpec.All = false;
@@ -590,8 +590,7 @@ namespace autodeploy
          FirmwareSystem firmSys = ConfManager.FirmwareSystem;
          if (firmSys != null)
          {
-            String str = ConfManager.FirmwareSystem.BackupConfiguration();
-            return str;
+            return firmSys.BackupConfiguration();
          }
          else
          {
@@ -738,22 +737,22 @@ namespace autodeploy
             else
                if (me is Vmomi.ClusterComputeResource)
                {
-                  AddChildHosts(((Vmomi.ClusterComputeResource)(me as Vmomi.ClusterComputeResource)).GetHost(), _rbdClient);
+                  AddChildHosts(((Vmomi.ClusterComputeResource)me).GetHost(), _rbdClient);
                }
                else
                   if (me is Vmomi.ComputeResource)
                   {
-                     AddChildHosts(((ComputeResource)me as ComputeResource).GetHost(), _rbdClient);
+                     AddChildHosts(((ComputeResource)me).GetHost(), _rbdClient);
                   }
                   else
                      if (me is Vmomi.Folder)
                      {
-                        AddChildHosts(((Folder)me as Folder).GetChildEntity(), _rbdClient);
+                        AddChildHosts(((Folder)me).GetChildEntity(), _rbdClient);
                      }
                      else
                         if (me is Vmomi.Datacenter)
                         {
-                           AddChildHosts(((Datacenter)me as Datacenter).GetHostFolder().GetChildEntity(), _rbdClient);
+                           AddChildHosts(((Datacenter)me).GetHostFolder().GetChildEntity(), _rbdClient);
                         }
          }
       }

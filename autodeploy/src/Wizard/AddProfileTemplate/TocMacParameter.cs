@@ -23,14 +23,14 @@ namespace autodeploy.Wizard.AddProfileTemplate
 
          // Keeps the "Last Mac Address" label in step with the starting address while the user
          // edits it.
-         _macStarting.MacChanged += new System.EventHandler(_macStarting_TextChanged);
+         _macStarting.MacChanged += new System.EventHandler(_macStarting_MacChanged);
 
          mSubtitle = "Set Mac Address to HostPortGroup " + profilePath.getHostPortGroup();
          mTocEntry = profilePath.getHostPortGroup() + " (MAC)";
          mTitle = mTocEntry;
       }
 
-      void _macStarting_TextChanged(object sender, EventArgs e)
+      void _macStarting_MacChanged(object sender, EventArgs e)
       {
          _lblLastMac.Text = _macStarting.getMacMaxRange(quantity);
       }

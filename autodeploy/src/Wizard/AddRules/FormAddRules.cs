@@ -265,8 +265,7 @@ namespace autodeploy.Wizard.AddRules
          myTocImageProfiles    = new TocImageProfiles(this, deployRule);
          myTocAddRuleSummary   = new TocAddRuleSummary(this, deployRule);
 
-         // Format has no arguments here, so the title is the literal text.
-         Text = String.Format("Edit Rule ");
+         Text = "Edit Rule ";
       }
 
       /// <summary>
@@ -287,7 +286,7 @@ namespace autodeploy.Wizard.AddRules
          myTocImageProfiles    = new TocImageProfiles(this);
          myTocAddRuleSummary   = new TocAddRuleSummary(this);
 
-         Text = String.Format("Create a new Rule ");
+         Text = "Create a new Rule ";
       }
 
       /// <summary>

@@ -37,7 +37,7 @@ namespace autodeploy.Wizard.AddRules
          base.Dispose( disposing );
       }
 
-      private System.Windows.Forms.CheckBox _chVendor;
+      private System.Windows.Forms.CheckBox _chkVendor;
       private System.Windows.Forms.CheckBox _chkAsset;
       private System.Windows.Forms.CheckBox _chkDomain;
       private System.Windows.Forms.CheckBox _chkSerial;
@@ -174,12 +174,12 @@ namespace autodeploy.Wizard.AddRules
          {
             if ( value!=null )
             {
-               _chVendor.Checked=true;
+               _chkVendor.Checked=true;
                _txtVendor.Text=value;
             }
             else
             {
-               _chVendor.Checked=false;
+               _chkVendor.Checked=false;
                _txtVendor.Text=String.Empty;
             }
          }
@@ -187,7 +187,7 @@ namespace autodeploy.Wizard.AddRules
          {
             // An empty text counts as unset even when the box is checked, so a checked but blank
             // field adds no pattern.
-            if ( ( _chVendor.Checked ) && ( _txtVendor.Text!=String.Empty ) )
+            if ( ( _chkVendor.Checked ) && ( _txtVendor.Text!=String.Empty ) )
                return _txtVendor.Text;
             else
                return null;
@@ -420,7 +420,7 @@ namespace autodeploy.Wizard.AddRules
             // Unlike the text fields, this only looks at the checkbox and never treats the value
             // as empty.
             if ( _chkMac.Checked )
-               return _matbMac.Mac.ToString();
+               return _matbMac.Mac;
             else
                return null;
          }
@@ -446,9 +446,9 @@ namespace autodeploy.Wizard.AddRules
       /// Each pattern input is enabled only while its checkbox is checked. The inputs start out
       /// disabled, which matches the unchecked boxes.
       /// </summary>
-      private void _chVendor_CheckedChanged( object sender, System.EventArgs e )
+      private void _chkVendor_CheckedChanged( object sender, System.EventArgs e )
       {
-         _txtVendor.Enabled=_chVendor.Checked;
+         _txtVendor.Enabled=_chkVendor.Checked;
       }
 
       private void _chkAsset_CheckedChanged( object sender, System.EventArgs e )
@@ -456,7 +456,7 @@ namespace autodeploy.Wizard.AddRules
          _txtAsset.Enabled=_chkAsset.Checked;
       }
 
-      private void _chDomain_CheckedChanged( object sender, System.EventArgs e )
+      private void _chkDomain_CheckedChanged( object sender, System.EventArgs e )
       {
          _txtDomain.Enabled=_chkDomain.Checked;
       }
@@ -509,7 +509,7 @@ namespace autodeploy.Wizard.AddRules
       private void InitializeComponent()
       {
          System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(TocGenericRulesPage));
-         this._chVendor = new System.Windows.Forms.CheckBox();
+         this._chkVendor = new System.Windows.Forms.CheckBox();
          this._chkAsset = new System.Windows.Forms.CheckBox();
          this._chkDomain = new System.Windows.Forms.CheckBox();
          this._chkSerial = new System.Windows.Forms.CheckBox();
@@ -536,17 +536,17 @@ namespace autodeploy.Wizard.AddRules
          this._grpPattern.SuspendLayout();
          this.SuspendLayout();
          // 
-         // _chVendor
+         // _chkVendor
          // 
-         this._chVendor.AutoSize = true;
-         this._chVendor.CheckAlign = System.Drawing.ContentAlignment.TopLeft;
-         this._chVendor.Location = new System.Drawing.Point(14, 20);
-         this._chVendor.Name = "_chVendor";
-         this._chVendor.Size = new System.Drawing.Size(60, 17);
-         this._chVendor.TabIndex = 4;
-         this._chVendor.Text = "Vendor";
-         this._chVendor.UseVisualStyleBackColor = true;
-         this._chVendor.CheckedChanged += new System.EventHandler(this._chVendor_CheckedChanged);
+         this._chkVendor.AutoSize = true;
+         this._chkVendor.CheckAlign = System.Drawing.ContentAlignment.TopLeft;
+         this._chkVendor.Location = new System.Drawing.Point(14, 20);
+         this._chkVendor.Name = "_chkVendor";
+         this._chkVendor.Size = new System.Drawing.Size(60, 17);
+         this._chkVendor.TabIndex = 4;
+         this._chkVendor.Text = "Vendor";
+         this._chkVendor.UseVisualStyleBackColor = true;
+         this._chkVendor.CheckedChanged += new System.EventHandler(this._chkVendor_CheckedChanged);
          // 
          // _chkAsset
          // 
@@ -570,7 +570,7 @@ namespace autodeploy.Wizard.AddRules
          this._chkDomain.TabIndex = 8;
          this._chkDomain.Text = "Domain :";
          this._chkDomain.UseVisualStyleBackColor = true;
-         this._chkDomain.CheckedChanged += new System.EventHandler(this._chDomain_CheckedChanged);
+         this._chkDomain.CheckedChanged += new System.EventHandler(this._chkDomain_CheckedChanged);
          // 
          // _chkSerial
          // 
@@ -748,7 +748,7 @@ namespace autodeploy.Wizard.AddRules
          // 
          this._grpPattern.Controls.Add(this._txtOemString);
          this._grpPattern.Controls.Add(this._chkOemString);
-         this._grpPattern.Controls.Add(this._chVendor);
+         this._grpPattern.Controls.Add(this._chkVendor);
          this._grpPattern.Controls.Add(this._matbMac);
          this._grpPattern.Controls.Add(this._chkAsset);
          this._grpPattern.Controls.Add(this.label1);

@@ -41,13 +41,13 @@ namespace autodeploy.Wizard.AddRules
             {
                 return;
             }
-            DesigneGrid();
+            FillGrid();
 
             if (deployRule != null)
             {
                 // Only RemoteImageProfile items of the rule are matched, by ProfileId, against the
                 // profiles in the grid.
-                foreach (Object o in (Object[])deployRule.ItemList)
+                foreach (Object o in deployRule.ItemList)
                 {
                     if (o.GetType() == typeof(EvteTo.net.RBDAutomation.Types.RemoteImageProfile))
                     {
@@ -75,7 +75,7 @@ namespace autodeploy.Wizard.AddRules
             return VpxClientCommon.WizardFramework.PageValidationResult.Allow;
         }
 
-        private void DesigneGrid()
+        private void FillGrid()
         {
             try
             {
