@@ -117,7 +117,6 @@ namespace EvteTo.net.ImageBuilder
 
                 // Get a handle to the various services in the ImageFactory
                 EvteTo.net.ImageBuilder.Impl.DepotManager depotManager = EvteTo.net.ImageBuilder.Impl.IfServer.Instance.DepotManager;
-                EvteTo.net.ImageBuilder.Impl.ConfigManager configManager = EvteTo.net.ImageBuilder.Impl.IfServer.Instance.ConfigManager;
 
                 // Connect runs as its own ImageFactory task. WaitUntilDone blocks until it
                 // finishes, so Result is only read after completion.
@@ -208,7 +207,6 @@ namespace EvteTo.net.ImageBuilder
                 depotUrls = urls;
                 // Get a handle to the various services in the ImageFactory 
                 EvteTo.net.ImageBuilder.Impl.DepotManager depotManager = EvteTo.net.ImageBuilder.Impl.IfServer.Instance.DepotManager;
-                EvteTo.net.ImageBuilder.Impl.ConfigManager configManager = EvteTo.net.ImageBuilder.Impl.IfServer.Instance.ConfigManager;
 
                 taskInfo.Task.UpdateProgress(20);
 
@@ -271,9 +269,7 @@ namespace EvteTo.net.ImageBuilder
         {
             // Both profiles are converted to WSDL form, so the diff reflects what the engine sees,
             // not any local-only state.
-            EvteTo.net.ImageBuilder.Types.ImageProfileDiff profileDiff =
-                new EvteTo.net.ImageBuilder.Types.ImageProfileDiff(EvteTo.net.ImageBuilder.Impl.IfServer.Instance.ImageProfileEngine.DiffProfile(refProfile.ToWsdlImageProfile(), compProfile.ToWsdlImageProfile()));
-            return profileDiff;
+            return new EvteTo.net.ImageBuilder.Types.ImageProfileDiff(EvteTo.net.ImageBuilder.Impl.IfServer.Instance.ImageProfileEngine.DiffProfile(refProfile.ToWsdlImageProfile(), compProfile.ToWsdlImageProfile()));
         }
 
         /// <summary>
@@ -324,11 +320,8 @@ namespace EvteTo.net.ImageBuilder
 
                 // Get a handle to the various services in the ImageFactory
                 EvteTo.net.ImageBuilder.Impl.ImageProfileEngine profileEngine = EvteTo.net.ImageBuilder.Impl.IfServer.Instance.ImageProfileEngine;
-                EvteTo.net.ImageBuilder.Impl.ConfigManager configManager = EvteTo.net.ImageBuilder.Impl.IfServer.Instance.ConfigManager;
 
-                string[] ValidateRes;
-
-                ValidateRes = profile.Validate(profileEngine, false);
+                string[] ValidateRes = profile.Validate(profileEngine, false);
                 // Any validation message stops the export here, so the warning text about the ISO
                 // or bundle still being generated does not match what this path does.
                 if (ValidateRes.GetLength(0) > 0)
@@ -401,7 +394,6 @@ namespace EvteTo.net.ImageBuilder
 
                 // Get a handle to the various services in the ImageFactory 
                 EvteTo.net.ImageBuilder.Impl.ImageBuilder imageBuilder = EvteTo.net.ImageBuilder.Impl.IfServer.Instance.ImageBuilder;
-                EvteTo.net.ImageBuilder.Impl.ConfigManager configManager = EvteTo.net.ImageBuilder.Impl.IfServer.Instance.ConfigManager;
 
                 taskInfo.Task.UpdateProgress(20);
 
@@ -443,7 +435,6 @@ namespace EvteTo.net.ImageBuilder
 
             // Get a handle to the various services in the ImageFactory 
             EvteTo.net.ImageBuilder.Impl.DepotManager depotManager = EvteTo.net.ImageBuilder.Impl.IfServer.Instance.DepotManager;
-            EvteTo.net.ImageBuilder.Impl.ImageProfileEngine engine = EvteTo.net.ImageBuilder.Impl.IfServer.Instance.ImageProfileEngine;
 
             // Removal always targets the user channel. Failures surface as exceptions, so the
             // return value is always true.
@@ -468,8 +459,7 @@ namespace EvteTo.net.ImageBuilder
             profile.CreationTime = System.DateTime.Now;
             profile.ModifiedTime = System.DateTime.Now;
 
-            string[] ValidateRes;
-            ValidateRes = profile.Validate(engine, false);
+            string[] ValidateRes = profile.Validate(engine, false);
             // On success the same object is synced and returned. On failure nothing is synced and
             // every message is thrown together.
             if (0 == ValidateRes.GetLength(0))

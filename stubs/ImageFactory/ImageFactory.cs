@@ -16,19 +16,13 @@ namespace EvteTo.net.ImageBuilder.Impl
         public DepotManager DepotManager { get; private set; }
         public ImageProfileEngine ImageProfileEngine { get; private set; }
         public ImageBuilder ImageBuilder { get; private set; }
-        public ConfigManager ConfigManager { get; private set; }
 
         IfServer()
         {
             DepotManager = new DepotManager();
             ImageProfileEngine = new ImageProfileEngine(DepotManager);
             ImageBuilder = new ImageBuilder(ImageProfileEngine);
-            ConfigManager = new ConfigManager();
         }
-    }
-
-    public class ConfigManager
-    {
     }
 
     /// <summary>
