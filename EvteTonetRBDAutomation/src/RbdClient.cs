@@ -264,7 +264,6 @@ namespace EvteTo.net.RBDAutomation
                     VimClient.srvExtension.TaskList.Append(task[i]);
                 }
                 EventTypeInfo rObj = new EventTypeInfo();
-                rObj = new EventTypeInfo();
                 rObj.EventID = RbdClient.com_evteto_rbd_CreateRule;
                 // {name} in fullFormat strings refers to the "name" argument declared in these
                 // event schemas.
@@ -416,7 +415,6 @@ namespace EvteTo.net.RBDAutomation
                 kvpair3.Key = "com.evteto.rbd.createRule.fullFormat";
                 kvpair3.Value = "Creates a new rule with the specified items and patterns. {name}";
                 KeyValue kvpair4 = new KeyValue();
-                kvpair4 = new KeyValue();
                 kvpair4.Key = "com.evteto.rbd.removeRule.category";
                 kvpair4.Value = "info";
                 KeyValue kvpair5 = new KeyValue();
@@ -672,9 +670,9 @@ namespace EvteTo.net.RBDAutomation
             return AddDeployRule(null, _at, false, com_evteto_rbd_ActivateRuleSet);
         }
 
-        public DeployRuleSet AddDeployRule(DeployRuleWrapper[] _rule, uint? _at, Boolean _noActivate, string com_evteto_rbd)
+        public DeployRuleSet AddDeployRule(DeployRuleWrapper[] _rule, uint? _at, Boolean _noActivate, string taskTypeId)
         {
-            TaskInfo taskInfo = createTaskInfo(VimClient, com_evteto_rbd);
+            TaskInfo taskInfo = createTaskInfo(VimClient, taskTypeId);
             taskInfo.Task.SetState(TaskInfo.State.running, null, null);
             DeployRuleSet _workingSet = RuleManager.GetWorkingRuleSet();
             // _at may equal the rule count, which appends at the end. For example, with 3 rules,
@@ -764,10 +762,10 @@ namespace EvteTo.net.RBDAutomation
         {
             return RemoveDeployRule(null, _at, false, false, com_evteto_rbd_DeactivateRuleSet);
         }
-        private DeployRuleSet RemoveDeployRule(DeployRuleWrapper[] _rule, int _at, bool _delete, Boolean _noActivate, string com_evteto_rbd)
+        private DeployRuleSet RemoveDeployRule(DeployRuleWrapper[] _rule, int _at, bool _delete, Boolean _noActivate, string taskTypeId)
         {
             int progress = 10;
-            TaskInfo taskInfo = createTaskInfo(VimClient, com_evteto_rbd);
+            TaskInfo taskInfo = createTaskInfo(VimClient, taskTypeId);
             taskInfo.Task.SetState(TaskInfo.State.running, null, null);
                 DeployRuleSet _workingSet = RuleManager.GetWorkingRuleSet();
                 RbdApi.RbdService ws = RbdConnectivityService.WebService;
@@ -892,7 +890,7 @@ namespace EvteTo.net.RBDAutomation
             return RuleManager.GetWorkingRuleSet();
         }
         /// <summary>
-        /// Creates a nenw DeployRule
+        /// Creates a new DeployRule
         /// </summary>
         /// <param name="_name">The name of the new DeployRule</param>
         /// <param name="_imageProfile">Optional ImageProfile</param>
@@ -919,9 +917,9 @@ namespace EvteTo.net.RBDAutomation
         {
             return mgmDeployRule(_rule, _name, _imageProfile, _folder, _hostProfile, _pattern, com_evteto_rbd_CloneRule);
         }
-        private DeployRule mgmDeployRule(DeployRuleWrapper _rule, string _name, RemoteImageProfile _imageProfile, ManagedEntity _folder, Profile _hostProfile, ICollection<RbdApi.RulePattern> _pattern, string com_evteto_rbd)
+        private DeployRule mgmDeployRule(DeployRuleWrapper _rule, string _name, RemoteImageProfile _imageProfile, ManagedEntity _folder, Profile _hostProfile, ICollection<RbdApi.RulePattern> _pattern, string taskTypeId)
         {
-               TaskInfo taskInfo = createTaskInfo(VimClient, com_evteto_rbd);
+               TaskInfo taskInfo = createTaskInfo(VimClient, taskTypeId);
                taskInfo.Task.SetState(TaskInfo.State.running, null, null);
                 DeployRule drState = null;
                 RbdApi.RuleRuleMetadata _meta = null;
@@ -1131,10 +1129,10 @@ namespace EvteTo.net.RBDAutomation
             RbdApi.RbdService ws = client.RbdConnectivityService.WebService;
             RuleManager rm = client.RuleManager;
             // A null host returns null instead of throwing.
-            return ws.HostAttributeList(rm.RuleManagerRef, RbdHelper.ConvertToRbdMoRef(client, (ManagedEntity)_host));
+            return ws.HostAttributeList(rm.RuleManagerRef, RbdHelper.ConvertToRbdMoRef(client, _host));
         }
        
-        public EvteTo.net.ImageBuilder.Rbd.ManagedObjectReference SwitchActiveDeployRuleSet(RbdClient client, DeployRuleSet _ruleSet)
+        public RbdApi.ManagedObjectReference SwitchActiveDeployRuleSet(RbdClient client, DeployRuleSet _ruleSet)
         {
             RbdApi.RbdService ws = client.RbdConnectivityService.WebService;
             RuleManager rm = client.RuleManager;
@@ -1158,88 +1156,82 @@ namespace EvteTo.net.RBDAutomation
             taskInfo.Task.SetState(TaskInfo.State.running, null, null);
             RbdApi.RbdService ws = RbdConnectivityService.WebService;
             DeployRuleSet _rs = RuleManager.GetLiveRuleSet();
-            int j = 10;
-            taskInfo.Task.UpdateProgress(j);
+            int progress = 10;
+            taskInfo.Task.UpdateProgress(progress);
+            ICollection<PxeProfile> profiles = null;
             try
             {
-                ICollection<PxeProfile> profiles = null;
-                try
+                profiles = PxeProfileManager.GetProfilesByName(null);
+                if (profiles.Count > 0)
                 {
-                    profiles = PxeProfileManager.GetProfilesByName(null);
-                    if (profiles.Count > 0)
+                    // Half of the progress range is shared among the PXE profiles by integer
+                    // division. For example, 3 profiles give 16 each, so progress moves from
+                    // 10 to 58. The rules then share 40, which keeps the total at or below
+                    // 100.
+                    int step = 50 / profiles.Count;
+                    foreach (PxeProfile _pxeProfile in profiles)
                     {
-                        // Half of the progress range is shared among the PXE profiles by integer
-                        // division. For example, 3 profiles give 16 each, so progress moves from
-                        // 10 to 58. The rules then share 40, which keeps the total at or below
-                        // 100.
-                        int i = 50 / profiles.Count;
-                        foreach (PxeProfile _pxeProfile in profiles)
+                        RemoteImageProfile _profile = _pxeProfile.ImageProfile;
+                        if (_profile == null)
                         {
-                            RemoteImageProfile _profile = _pxeProfile.ImageProfile;
-                            if (_profile == null)
+                            // Profiles without an image profile are skipped without advancing
+                            // progress, so the task can end below 100.
+                            continue;
+                        }
+                        RbdApi.ManagedObjectReference[] rbdMoRefs =
+                                    ws.RetrievePxeProfileEntityList(
+                                            _pxeProfile.moref
+                                    );
+                        // Only profiles still associated with at least one entity are
+                        // converted again. Unused profiles are left as they are.
+                        if (rbdMoRefs != null && rbdMoRefs.Length > 0)
+                        {
+                            try
                             {
-                                // Profiles without an image profile are skipped without advancing
-                                // progress, so the task can end below 100.
-                                continue;
+                                RbdHelper.ConvertToPxeProfile(this, _profile);
                             }
-                            RbdApi.ManagedObjectReference[] rbdMoRefs =
-                                        ws.RetrievePxeProfileEntityList(
-                                                _pxeProfile.moref
-                                        );
-                            // Only profiles still associated with at least one entity are
-                            // converted again. Unused profiles are left as they are.
-                            if (rbdMoRefs != null && rbdMoRefs.Length > 0)
+                            catch (Exception ex)
                             {
+                                throw new DeployAutomationError(ex);
+                            }
+                        }
+                        progress += step;
+                        taskInfo.Task.UpdateProgress(progress);
+                    }
+                }
+                if (_rs.RuleList.Length > 0)
+                {
+                    int step = 40 / _rs.RuleList.Length;
+                    foreach (DeployRule _rule in _rs.RuleList)
+                    {
+                        // Only items that are image profiles are touched. Folders and host
+                        // profiles in a rule are ignored here.
+                        foreach (Object _o in _rule.ItemList)
+                        {
+                            if (_o is RemoteImageProfile)
+                            {
+                                RemoteImageProfile _profile = (RemoteImageProfile)_o;
                                 try
                                 {
-                                    RbdHelper.ConvertToPxeProfile(this, _profile);
+                                    RbdHelper.ConvertToRbdMoRef(this, _profile);
                                 }
                                 catch (Exception ex)
                                 {
                                     throw new DeployAutomationError(ex);
                                 }
                             }
-                            j += i;
-                            taskInfo.Task.UpdateProgress(j);
                         }
+                        progress += step;
+                        taskInfo.Task.UpdateProgress(progress);
                     }
-                    if (_rs.RuleList.Length > 0)
-                    {
-                        int i = 40 / _rs.RuleList.Length;
-                        foreach (DeployRule _rule in _rs.RuleList)
-                        {
-                            // Only items that are image profiles are touched. Folders and host
-                            // profiles in a rule are ignored here.
-                            foreach (Object _o in _rule.ItemList)
-                            {
-                                if (_o is RemoteImageProfile)
-                                {
-                                    RemoteImageProfile _profile = (RemoteImageProfile)_o;
-                                    try
-                                    {
-                                        RbdHelper.ConvertToRbdMoRef(this, (RemoteImageProfile)_o);
-                                    }
-                                    catch (Exception ex)
-                                    {
-                                        throw new DeployAutomationError(ex);
-                                    }
-                                }
-                            }
-                            j += i;
-                            taskInfo.Task.UpdateProgress(j);
-                        }
-                    }
-                    taskInfo.Task.SetState(TaskInfo.State.success, null, null);
                 }
-                catch (Exception ex)
-                {
-                    taskInfo.Task.SetState(TaskInfo.State.error, null, null);
-                    taskInfo = null;
-                    throw new DeployAutomationError(ex);
-                }
+                taskInfo.Task.SetState(TaskInfo.State.success, null, null);
             }
-            finally
+            catch (Exception ex)
             {
+                taskInfo.Task.SetState(TaskInfo.State.error, null, null);
+                taskInfo = null;
+                throw new DeployAutomationError(ex);
             }
         }
          
@@ -1281,13 +1273,12 @@ namespace EvteTo.net.RBDAutomation
                 taskInfo.Task.UpdateProgress(10);
                 // The image profile is converted into a PXE profile before the association, and
                 // the host is then associated with that PXE profile.
-                EvteTo.net.RBDAutomation.Interop.VIObjectCore _imageProfile = RbdHelper.ConvertToPxeProfile(this, new RemoteImageProfile(imageProfile.ToWsdlImageProfile()));
+                VIObjectCore _imageProfile = RbdHelper.ConvertToPxeProfile(this, new RemoteImageProfile(imageProfile.ToWsdlImageProfile()));
                 taskInfo.Task.UpdateProgress(30);
                 RbdApi.RbdService ws = RbdConnectivityService.WebService;
-                RbdApi.ManagedObjectReference rbdMoRef = new RbdApi.ManagedObjectReference();
-                rbdMoRef = RbdHelper.ConvertToRbdMoRef(this, hostSystem);
+                RbdApi.ManagedObjectReference rbdMoRef = RbdHelper.ConvertToRbdMoRef(this, hostSystem);
                 taskInfo.Task.UpdateProgress(40);
-                //DEASOCIATE PXEPROFILE
+                // Dissociate the PXE profile
                 RbdApi.ManagedObjectReference[] profileRbdMoRefs =
                             ws.FindAssociatedPxeProfile(
                                     PxeProfileManager.PxeProfileManagerRef,
@@ -1304,7 +1295,7 @@ namespace EvteTo.net.RBDAutomation
                             new RbdApi.ManagedObjectReference[] { rbdMoRef }
                     );
                 }
-                //AssocitePXEProfile
+                // Associate the PXE profile
                 taskInfo.Task.UpdateProgress(70);
                 ws.AssociateEntities(
                         RbdHelper.ConvertToRbdMoRef(this, _imageProfile),
@@ -1333,7 +1324,7 @@ namespace EvteTo.net.RBDAutomation
             try
             {
                 List<DeployRule> _list = new List<DeployRule>();
-                RbdApi.ManagedObjectReference[] _rm = ws.MatchingRulesForEntity(_ruleSet.moref, RbdHelper.ConvertToRbdMoRef(this, (ManagedEntity)_host));
+                RbdApi.ManagedObjectReference[] _rm = ws.MatchingRulesForEntity(_ruleSet.moref, RbdHelper.ConvertToRbdMoRef(this, _host));
                 foreach (RbdApi.ManagedObjectReference _moref in _rm)
                 {
                     _list.Add(new DeployRule(this, _moref));
@@ -1353,7 +1344,7 @@ namespace EvteTo.net.RBDAutomation
             {
                 RbdApi.ManagedObjectReference[] _rm = ws.FindAssociatedPxeProfile(
                             PxeProfileManager.PxeProfileManagerRef,
-                            RbdHelper.ConvertToRbdMoRef(this, (ManagedEntity)_host)
+                            RbdHelper.ConvertToRbdMoRef(this, _host)
                   );
                 if (_rm != null && _rm.Length > 0)
                 {
@@ -1401,7 +1392,7 @@ namespace EvteTo.net.RBDAutomation
                     taskInfo.Task.UpdateProgress(30);
                     ws.RemediateMapping(
                             _ruleSet.moref,
-                            RbdHelper.ConvertToRbdMoRef(this, (ManagedEntity)_testResult.VMHost),
+                            RbdHelper.ConvertToRbdMoRef(this, _testResult.VMHost),
                             _result
                     );
                     taskInfo.Task.SetState(TaskInfo.State.success, null, null);
@@ -1442,7 +1433,7 @@ namespace EvteTo.net.RBDAutomation
                     }
                     RbdApi.RuleSetCheckResult[] _rm = ws.MappingComplianceCheck(
                                 _ruleSet.moref,
-                                RbdHelper.ConvertToRbdMoRef(this, (ManagedEntity)_host)
+                                RbdHelper.ConvertToRbdMoRef(this, _host)
                     );
                     taskInfo.Task.UpdateProgress(80);
                     // A null result counts as an error. An empty array is still returned as a
@@ -1493,8 +1484,7 @@ namespace EvteTo.net.RBDAutomation
         }
         public Dictionary<string, string> GetDeployOptions()
         {
-            Dictionary<string, string> _ret = configurationManager.getInfo();
-            return _ret;
+            return configurationManager.getInfo();
         }
         public void SetDeployOption(string _key, string _value)
         {

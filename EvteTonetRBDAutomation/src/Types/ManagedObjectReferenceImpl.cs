@@ -173,7 +173,6 @@ namespace EvteTo.net.RBDAutomation.Types
          }
 
 
-         i = 0;
          // The index is added to the whole address, so it carries past the last octet (10.0.0.250 + 10 = 10.0.1.4).
          uint next = (uint)((numbers[0] << 24) | (numbers[1] << 16) | (numbers[2] << 8) | numbers[3]) + (uint)index;
          string address = "" + (next >> 24) + "." + ((next >> 16) & 255) + "."

@@ -2,7 +2,6 @@ using System;
 using System.Text;
 
 using ImagefactoryApi = EvteTo.net.ImageBuilder.Rbd;
-using ImagebuilderApi = EvteTo.net.ImageBuilder.Rbd;
 using EvteTo.net.ImageBuilder.Types;
 using EvteTo.net.RBDAutomation.Interop;
 
@@ -24,7 +23,7 @@ namespace EvteTo.net.RBDAutomation.Types
 
 
 
-         //here we create ouruid from the uids of packages in imgprof
+         //here we create our uid from the uids of packages in imgprof
          System.Security.Cryptography.MD5 hasher = System.Security.Cryptography.MD5.Create();
          byte[] hashBytes = hasher.ComputeHash(Encoding.ASCII.GetBytes(uidString));
          StringBuilder hash = new StringBuilder();

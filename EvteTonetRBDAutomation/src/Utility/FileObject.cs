@@ -15,8 +15,7 @@ namespace EvteTo.net.RBDAutomation.Utility
                = new BinaryFormatter();
             binaryFormatter.Serialize(memStream, _Object);
             // The bytes are not text, so they are given as Base64, which keeps every byte.
-            String object_string = Convert.ToBase64String(memStream.ToArray());
-            return object_string;
+            return Convert.ToBase64String(memStream.ToArray());
 
         }
 
@@ -25,7 +24,7 @@ namespace EvteTo.net.RBDAutomation.Utility
         {
             try
             {
-                var _FileStream = new System.IO.MemoryStream();
+                var _MemoryStream = new System.IO.MemoryStream();
 
                 BinaryFormatter binaryFormatter
                    = new BinaryFormatter();
@@ -33,8 +32,8 @@ namespace EvteTo.net.RBDAutomation.Utility
 
 
                 // serialize into byte array
-                binaryFormatter.Serialize(_FileStream, _Object);
-                byte[] _ByteArray = _FileStream.ToArray();
+                binaryFormatter.Serialize(_MemoryStream, _Object);
+                byte[] _ByteArray = _MemoryStream.ToArray();
 
 
                 //write the byte array to the file
@@ -44,9 +43,9 @@ namespace EvteTo.net.RBDAutomation.Utility
 
 
 
-                _FileStream.Close();
-                _FileStream.Dispose();
-                _FileStream = null;
+                _MemoryStream.Close();
+                _MemoryStream.Dispose();
+                _MemoryStream = null;
                 _ByteArray = null;
 
                 return true;
@@ -93,8 +92,7 @@ namespace EvteTo.net.RBDAutomation.Utility
                 binaryFormatter.Binder = new SavedTypesBinder();
                 memStream.Position = 0;
 
-                object obj = (object)binaryFormatter.Deserialize(memStream);
-                return obj;
+                return binaryFormatter.Deserialize(memStream);
             }
 
             catch (Exception _Exception)
